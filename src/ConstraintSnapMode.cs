@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.DirectX;
-using LinearConstraints;
+using static ToolFramework.LinearConstraints;
 using ToolFramework.Tools;
 
 namespace ToolFramework
