@@ -1,0 +1,36 @@
+using System.IO;
+using ToolFramework.ToolCommands;
+using Xunit;
+
+namespace ToolFramework.Tests
+{
+	public class DocumentTests : TempFolderTest
+	{
+		[Fact]
+		public void J1_SaveAndLoad_RoundTripUntypedAndTyped()
+		{
+			TestDoc doc = new TestDoc { Name = "level" };
+			doc.Items.Add( "a" );
+			doc.Do( new EditObjectCommand( doc, "Name", "level1" ) );
+			Assert.Equal( "Untitled*", doc.DisplayFilename );
+
+			string path = PathOf( "one.tdoc" );
+			ToolDocument.SaveDocument( doc, path );
+			Assert.False( doc.Dirty );
+			Assert.Equal( "one.tdoc", doc.DisplayFilename );
+			Assert.Equal( path, doc.Filepath );
+
+			TestDoc loaded = (TestDoc)ToolDocument.LoadDocument( path, false );
+			Assert.Equal( "level1", loaded.Name );
+			Assert.Equal( new[] { "a" }, loaded.Items );
+			Assert.Equal( 1, loaded.Loads );
+			Assert.Equal( "one.tdoc", loaded.Filename );
+
+			string typedPath = PathOf( "two.tdoc" );
+			ToolDocument.SaveDocument<TestDoc>( loaded, typedPath );
+			TestDoc typed = ToolDocument.LoadDocument<TestDoc>( typedPath, false );
+			Assert.Equal( "level1", typed.Name );
+			Assert.Equal( typedPath, typed.Filepath );
+		}
+	}
+}

@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml.Serialization;
+using Sys.Utils;
+using Xunit;
+
+[assembly: CollectionBehavior( DisableTestParallelization = true )]
+
+namespace ToolFramework.Tests
+{
+	/// <summary>
+	/// A small document type as an editor program defines one: a name, a list of items, an export
+	/// platform mask, and a version that refuses any other value.
+	/// </summary>
+	public class TestDoc : ToolDocument
+	{
+		public string Name { get; set; } = "";
+		public List<string> Items { get; set; } = new List<string>();
+		public int Platforms { get; set; } = 3;
+
+		[XmlIgnore] public int Loads;
+		[XmlIgnore] public int Saves;
+
+		protected virtual int CurrentVersion { get { return 1; } }
+
+		public override int Version
+		{
+			get { return CurrentVersion; }
+			set
+			{
+				if ( value != CurrentVersion )
+					throw new InvalidToolDocumentVersionException( GetType(), CurrentVersion, value );
+			}
+		}
+
+		public override int ExportPlatforms { get { return Platforms; } }
+		public override string ExportDirectory( Platform platform ) { return Path.Combine( Path.GetDirectoryName( Filepath ), platform.ToString() ); }
+		protected override void OnSaveDocument() { Saves++; }
+		protected override void OnLoadDocument() { Loads++; }
+		public override string SaveDirectory { get { return ""; } }
+		public override string SaveExtension { get { return ".tdoc"; } }
+		public override string DocumentName { get { return "Test"; } }
+		public override int MaxOpen { get { return 1; } }
+	}
+
+	/// <summary>
+	/// At version 2; embedded patches Patches/PatchedDoc-0-1.xslt and -1-2.xslt bring older files up.
+	/// </summary>
+	public class PatchedDoc : TestDoc
+	{
+		protected override int CurrentVersion { get { return 2; } }
+	}
+
+	/// <summary>
+	/// A test class that works in a temporary folder of its own.
+	/// </summary>
+	public abstract class TempFolderTest : IDisposable
+	{
+		protected readonly string Dir = Path.Combine( Path.GetTempPath(), "tf-tests-" + Guid.NewGuid().ToString( "N" ) );
+
+		protected TempFolderTest()
+		{
+			Directory.CreateDirectory( Dir );
+			// The untyped save and load cache one serializer for the registered types, so every
+			// type is registered once, before the first of them, as a program does at start.
+			if ( ToolDocumentTypes.DocTypes.Length == 0 )
+			{
+				ToolDocumentTypes.RegisterDocumentType( typeof( TestDoc ), "test" );
+				ToolDocumentTypes.RegisterDocumentType( typeof( PatchedDoc ), "patched" );
+			}
+		}
+
+		protected string PathOf( string name ) { return Path.Combine( Dir, name ); }
+
+		/// <summary>
+		/// Points the native stand-ins' log at a new file of this folder and returns its path.
+		/// </summary>
+		protected string StubLog()
+		{
+			string log = PathOf( "stub" + Guid.NewGuid().ToString( "N" ) + ".log" );
+			Environment.SetEnvironmentVariable( "STUB_LOG", log );
+			return log;
+		}
+
+		protected static string[] Lines( string file ) { return File.Exists( file ) ? File.ReadAllLines( file ) : new string[0]; }
+
+		public void Dispose()
+		{
+			Environment.SetEnvironmentVariable( "STUB_LOG", null );
+			foreach ( string file in Directory.GetFiles( Dir, "*", SearchOption.AllDirectories ) )
+				File.SetAttributes( file, FileAttributes.Normal );
+			Directory.Delete( Dir, true );
+		}
+	}
+}
