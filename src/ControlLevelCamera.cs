@@ -33,10 +33,8 @@ namespace ToolFramework
 		/// <returns></returns>
 		public override Point LevelToScreen(Vector2 point)
 		{
-			// Y is not flipped here as it is in ScreenToLevel, so the two conversions are not
-			// inverses on the vertical axis.
 			int x = (int)((point.X - Position.X) * Zoom) + m_ctrl.ClientSize.Width / 2;
-			int y = (int)((point.Y - Position.Y) * Zoom) + m_ctrl.ClientSize.Height / 2;
+			int y = (int)(-(point.Y - Position.Y) * Zoom) + m_ctrl.ClientSize.Height / 2;
 			return new Point(x, y);
 		}
 
