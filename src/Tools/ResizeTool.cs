@@ -77,9 +77,7 @@ namespace ToolFramework.Tools
 			}
 			else
 			{
-				// m_dragDelta holds the snapped mouse position during the drag, not a difference
-				// from m_dragOrigin.
-				m_dragDelta = Snap( levelPos );
+				m_dragDelta = Snap( levelPos ) - m_dragOrigin;
 			}
 		}
 
