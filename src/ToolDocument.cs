@@ -446,11 +446,11 @@ namespace ToolFramework
         // Save any dependent documents
         void SaveDependents()
         {
-            // Only direct children are written; grandchildren are not saved by this call.
             foreach (ToolDocument doc in m_childDocs)
             {
                 // Save file
                 SaveDocumentInternal(doc, doc.Filepath, new System.Type[] { doc.GetType() });
+                doc.SaveDependents();
             }
         }
 
