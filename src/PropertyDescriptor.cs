@@ -90,8 +90,8 @@ namespace ToolFramework
       {
         List<string> stringList = ConvertStringList((string)value);
 
-        // With several objects selected, the parsed list is written straight into each of them,
-        // and the method then goes on to the base conversion instead of returning the list.
+        // With several objects selected, the parsed list is also written straight into each of
+        // them.
         if (context != null && context.Instance is Array)
         {
           // Loop through all of the instances of this object and assign it the validated string 
@@ -105,6 +105,7 @@ namespace ToolFramework
             // shows up in the others.
             descriptor.SetValue(objArray[i], stringList);
           }
+          return stringList;
         }
         else
         {
