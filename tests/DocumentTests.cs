@@ -32,5 +32,21 @@ namespace ToolFramework.Tests
 			Assert.Equal( "level1", typed.Name );
 			Assert.Equal( typedPath, typed.Filepath );
 		}
+
+		[Fact]
+		public void SaveDocument_WritesDependentsAtEveryDepth()
+		{
+			foreach ( string name in new[] { "root", "child", "grand" } )
+				ToolDocument.SaveDocument( new TestDoc { Name = name }, PathOf( name + ".tdoc" ) );
+			TestDoc root = ToolDocument.LoadDocument<TestDoc>( PathOf( "root.tdoc" ), false );
+			TestDoc child = root.LoadDependent<TestDoc>( PathOf( "child.tdoc" ) );
+			TestDoc grand = child.LoadDependent<TestDoc>( PathOf( "grand.tdoc" ) );
+			grand.Do( new EditObjectCommand( grand, "Name", "changed" ) );
+			Assert.True( root.Dirty );
+
+			ToolDocument.SaveDocument( root, root.Filepath );
+			Assert.False( root.Dirty );
+			Assert.Equal( "changed", ToolDocument.LoadDocument<TestDoc>( PathOf( "grand.tdoc" ), false ).Name );
+		}
 	}
 }
