@@ -100,9 +100,14 @@ namespace ToolFramework.ToolCommands
 
 		public override void Undo()
 		{
+			// Every object is taken out before any goes back; put back in old-index order, each
+			// lands at its old index.
 			foreach (OrderInfo info in m_orders)
 			{
 				m_list.Remove(info.m_object);
+			}
+			foreach (OrderInfo info in m_orders)
+			{
 				// An old index of -1 means the object was absent before Do, so Undo just removes
 				// it.
 				if (info.m_oldIndex != -1)
