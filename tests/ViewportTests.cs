@@ -278,5 +278,183 @@ namespace ToolFramework.Tests
 			doc.DoNothing( null );
 			Assert.Equal( "fixed", Names( tool.SimpleSelection.Selection ) );
 		}
+
+		[Fact]
+		public void J13_ResizeTool_HandlesCursorDragAndRender()
+		{
+			TestDoc doc = new TestDoc();
+			ControlLevelCamera camera = Camera();
+			BoxResizeTool tool = new BoxResizeTool( doc, camera );
+			tool.OnMouseMove( new Vector2( 20, 29 ), Mouse( 0, 0 ) );
+			Assert.Equal( Cursors.SizeNS, Cursor.Current );
+			tool.OnMouseMove( new Vector2( 60, 60 ), Mouse( 0, 0 ) );
+			Assert.Equal( Cursors.Arrow, Cursor.Current );
+
+			tool.OnMouseDown( new Vector2( 29, 20 ), Mouse( 0, 0 ) );
+			tool.OnMouseMove( new Vector2( 34, 25 ), Mouse( 0, 0 ) );
+			RecordingContext cxt = new RecordingContext { Camera = camera };
+			tool.Render( cxt );
+			Assert.Equal( 18, cxt.Calls.Count );
+			Assert.Equal( "rect 16,23 24,31 Normal", cxt.Calls[0] );
+			Assert.Equal( "fill 17,24 23,30 Normal", cxt.Calls[1] );
+			Assert.Equal( new[] { "fill 10,10 35,30 Normal", "rect 10,10 35,30 Normal" }, cxt.Calls.GetRange( 16, 2 ) );
+
+			tool.OnMouseUp( new Vector2( 34, 25 ), Mouse( 0, 0 ) );
+			Assert.Equal( new Size( 25, 20 ), tool.Box.Size );
+			Assert.Equal( new Point( 10, 10 ), tool.Box.Position );
+			Assert.Equal( "Undo Resize", doc.CommandStack.UndoDescription );
+			doc.Undo();
+			Assert.Equal( new Size( 20, 20 ), tool.Box.Size );
+
+			tool.OnMouseDown( new Vector2( 60, 60 ), Mouse( 0, 0 ) );
+			tool.OnMouseUp( new Vector2( 70, 70 ), Mouse( 0, 0 ) );
+			Assert.True( doc.CommandStack.CanRedo );
+		}
+
+		[Theory]
+		[InlineData( 20, 30, Resize.EditHandle.ResizeN )]
+		[InlineData( 30, 30, Resize.EditHandle.ResizeNE )]
+		[InlineData( 30, 20, Resize.EditHandle.ResizeE )]
+		[InlineData( 30, 10, Resize.EditHandle.ResizeSE )]
+		[InlineData( 20, 10, Resize.EditHandle.ResizeS )]
+		[InlineData( 10, 10, Resize.EditHandle.ResizeSW )]
+		[InlineData( 10, 20, Resize.EditHandle.ResizeW )]
+		[InlineData( 10, 30, Resize.EditHandle.ResizeNW )]
+		[InlineData( 20, 20, Resize.EditHandle.Move )]
+		[InlineData( 40, 20, Resize.EditHandle.None )]
+		public void FindResizeHandle_HitsEachHandleBeforeTheBody( float x, float y, Resize.EditHandle handle )
+		{
+			Assert.Equal( handle, Resize.FindResizeHandle( new Point( 10, 10 ), new Size( 20, 20 ), new Vector2( x, y ), new Vector2( 1, 1 ), Camera() ) );
+		}
+
+		[Fact]
+		public void FindResizeHandle_OverlappingBoxesGoInHandleOrder()
+		{
+			Assert.Equal( Resize.EditHandle.ResizeN, Resize.FindResizeHandle( new Point( 0, 0 ), new Size( 4, 4 ), new Vector2( 2, 2 ), new Vector2( 1, 1 ), Camera() ) );
+			Assert.Equal( Resize.EditHandle.ResizeNE, Resize.FindResizeHandle( new Point( 0, 0 ), new Size( 4, 4 ), new Vector2( -2.5f, 0 ), new Vector2( 1, 1 ), Camera() ) );
+		}
+
+		[Theory]
+		[InlineData( Resize.EditHandle.ResizeSE, -15, 15, 10, 20, 0, 0 )]
+		[InlineData( Resize.EditHandle.ResizeS, 0, 15, 10, 20, 10, 0 )]
+		[InlineData( Resize.EditHandle.ResizeSW, 15, 15, 20, 20, 0, 0 )]
+		[InlineData( Resize.EditHandle.ResizeW, 15, 0, 20, 10, 0, 10 )]
+		[InlineData( Resize.EditHandle.ResizeNW, 15, -15, 20, 10, 0, 0 )]
+		[InlineData( Resize.EditHandle.ResizeN, 0, -15, 10, 10, 10, 0 )]
+		[InlineData( Resize.EditHandle.ResizeE, -3.7f, 0, 10, 10, 7, 10 )]
+		public void DoEdit_ClampsTheSizeAtZero( Resize.EditHandle handle, float dx, float dy, float x, float y, int width, int height )
+		{
+			Vector2 pos;
+			Size size;
+			Resize.DoEdit( handle, new Vector2( dx, dy ), new Vector2( 10, 10 ), new Size( 10, 10 ), out pos, out size );
+			Assert.Equal( new Vector2( x, y ), pos );
+			Assert.Equal( new Size( width, height ), size );
+		}
+
+		/// <summary>
+		/// Snaps against two fixed vertices; the reference point is the first.
+		/// </summary>
+		class VertexSnap : ConstraintSnapMode
+		{
+			public VertexSnap() : base( null ) {}
+			static readonly Vector2[] s_vertices = { new Vector2( 0, 0 ), new Vector2( 10, 4 ) };
+			protected override Vector2[] GetVertices( SimpleSelection selection, ToolDocument doc, out Vector2 pt ) { pt = s_vertices[0]; return s_vertices; }
+			// What SnapDelta does while Shift is held.
+			public Vector2 ShiftSnap( Vector2 pos, ToolCamera camera ) { return SnapPositionInternal( pos, s_vertices, camera ); }
+		}
+
+		[Fact]
+		public void J14_Snapping_DefaultAndConstraintGuides()
+		{
+			ControlLevelCamera camera = Camera( 10 );
+			SelectTool tool = new SelectTool( new TestDoc(), camera );
+			Assert.Equal( new Vector2( 3, 2 ), tool.SnapMode.SnapDelta( tool.SimpleSelection, camera, new Vector2( 1, 1 ), new Vector2( 4, 3 ) ) );
+			Assert.Equal( new Vector2( 4, 3 ), tool.SnapMode.SnapPosition( tool.SimpleSelection, camera, new Vector2( 4, 3 ) ) );
+
+			VertexSnap snap = new VertexSnap();
+			tool.SnapMode = snap;
+			Assert.Equal( new Vector2( 3, 0 ), snap.ShiftSnap( new Vector2( 3, 0.2f ), camera ) );
+			Assert.Equal( new Vector2( 10, 2 ), snap.ShiftSnap( new Vector2( 10.1f, 2 ), camera ) );
+			Vector2 diagonal = snap.ShiftSnap( new Vector2( 2.1f, 1.9f ), camera );
+			Assert.Equal( "2.000,2.000", string.Format( "{0:0.000},{1:0.000}", diagonal.X, diagonal.Y ) );
+			Assert.Equal( new Vector2( 10, 0 ), snap.ShiftSnap( new Vector2( 9.8f, 0.3f ), camera ) );
+
+			RecordingContext cxt = new RecordingContext { Camera = camera };
+			snap.RenderSnap( cxt );
+			Assert.Contains( "circle 10,0 0.8,0.8 Normal", cxt.Calls );
+			Assert.Contains( "line -10,0 10,0 Normal", cxt.Calls );
+			Assert.Contains( "line 10,-5 10,5 Normal", cxt.Calls );
+			Assert.Contains( "line -10,-10 10,10 Normal", cxt.Calls );
+
+			Assert.Equal( new Vector2( 3, 2 ), snap.SnapDelta( tool.SimpleSelection, camera, new Vector2( 1, 1 ), new Vector2( 4, 3 ) ) );
+			cxt.Calls.Clear();
+			snap.RenderSnap( cxt );
+			Assert.Empty( cxt.Calls );
+			tool.SnapMode = null;
+			Assert.NotNull( tool.SnapMode );
+		}
+
+		[Fact]
+		public void LinearConstraints_CombineMeasureAndProject()
+		{
+			LinearConstraints.Constraint x = LinearConstraints.Constraint.MakeXAxis( 2 ), y = LinearConstraints.Constraint.MakeYAxis( 3 );
+			LinearConstraints.Constraint up = LinearConstraints.Constraint.MakeLine( new Vector2( 0, 1 ), new Vector2( 1, 3 ) );
+			LinearConstraints.Constraint down = LinearConstraints.Constraint.MakeLine( new Vector2( 0, 4 ), new Vector2( 1, 3 ) );
+			Assert.Equal( new Vector2( 3, 2 ), LinearConstraints.Constraint.MakeConstraint( y, x ).P0 );
+			Assert.Equal( new Vector2( 3, 2 ), LinearConstraints.Constraint.MakeConstraint( x, y ).P0 );
+			Assert.Equal( new Vector2( 1, 3 ), LinearConstraints.Constraint.MakeConstraint( up, down ).P0 );
+			Assert.Equal( new Vector2( 0.5f, 2 ), LinearConstraints.Constraint.MakeConstraint( x, up ).P0 );
+			Assert.Equal( new Vector2( 3, 7 ), LinearConstraints.Constraint.MakeConstraint( up, y ).P0 );
+			Assert.Equal( LinearConstraints.Constraint.eConstraint.XAxis, LinearConstraints.Constraint.MakeConstraint( x, LinearConstraints.Constraint.MakeXAxis( 2 ) ).ConstraintType );
+			Assert.False( LinearConstraints.Constraint.MakeConstraint( x, LinearConstraints.Constraint.MakeXAxis( 5 ) ).HasSolutions );
+			Assert.False( LinearConstraints.Constraint.MakeConstraint( up, LinearConstraints.Constraint.MakeLine( new Vector2( 0, 0 ), new Vector2( 1, 2 ) ) ).HasSolutions );
+
+			ControlLevelCamera camera = Camera( 2 );
+			LinearConstraints.Constraint flat = LinearConstraints.Constraint.MakeLine( new Vector2( 0, 0 ), new Vector2( 2, 0 ) );
+			Assert.Equal( 5f, flat.Distance( new Vector2( 1, 5 ), camera ) );
+			Assert.Equal( new Vector2( 1, 0 ), flat.ClosestPoint( new Vector2( 1, 5 ) ) );
+			Assert.Equal( 1f, x.Distance( new Vector2( 9, 3 ), camera ) );
+			Assert.Equal( new Vector2( 3, 9 ), y.ClosestPoint( new Vector2( 7, 9 ) ) );
+			LinearConstraints.Constraint point = LinearConstraints.Constraint.MakePoint( new Vector2( 0, 0 ) );
+			Assert.Equal( 0f, point.Distance( new Vector2( 3, 0 ), camera ) );
+			Assert.Equal( 1f, point.Distance( new Vector2( 5, 0 ), camera ) );
+			Assert.Equal( new Vector2( 0, 0 ), point.ClosestPoint( new Vector2( 5, 0 ) ) );
+		}
+
+		class CountingTool : ITool<TestDoc, RecordingContext>
+		{
+			public int Changes;
+			public CountingTool( TestDoc doc ) : base( doc ) {}
+			public override string Name { get { return "Count"; } }
+			protected override void OnDocChangedEvent( ToolDocument doc, ToolCommand cmd ) { Changes++; }
+		}
+
+		[Fact]
+		public void J15_ToolPlumbing_ActivationArgsAndRenderContext()
+		{
+			TestDoc doc = new TestDoc();
+			CountingTool tool = new CountingTool( doc );
+			doc.DoNothing( null );
+			tool.Activate();
+			doc.DoNothing( null );
+			tool.Deactivate();
+			doc.DoNothing( null );
+			Assert.Equal( 1, tool.Changes );
+			new CountingTool( null ).Activate();
+
+			MouseEventToolArgs e = Mouse( 3, 4, MouseButtons.Right );
+			Assert.Equal( MouseButtons.Right, e.Button );
+			Assert.Equal( new Point( 3, 4 ), e.Location );
+			Assert.False( e.IsHandled );
+
+			ControlLevelCamera camera = Camera();
+			RecordingContext parent = new RecordingContext { Offset = new Vector2( 1, 1 ), RenderMode = ToolRenderContext.eRenderMode.Selected, Camera = camera };
+			RecordingContext child = new RecordingContext( parent );
+			Assert.Same( child, child.AddOffset( new Vector2( 2, 3 ) ) );
+			Assert.Equal( new Vector2( 3, 4 ), child.Offset );
+			Assert.Equal( new Vector2( 1, 1 ), parent.Offset );
+			Assert.Equal( ToolRenderContext.eRenderMode.Selected, child.RenderMode );
+			Assert.Same( camera, child.Camera );
+		}
 	}
 }
