@@ -1,8 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Drawing.Design;
+using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
+using Core.Sys.Utils;
+using ToolFramework.Forms;
 using Xunit;
 
 namespace ToolFramework.Tests
@@ -49,6 +54,168 @@ namespace ToolFramework.Tests
 			Assert.Equal( new[] { "x", "y" }, (List<string>)result );
 			Assert.Same( result, a.Tags );
 			Assert.Same( result, b.Tags );
+		}
+
+		/// <summary>
+		/// Runs act on the first open form that match accepts, once the modal loop that shows it
+		/// is pumping messages.
+		/// </summary>
+		internal static void OnDialog( Func<Form, bool> match, Action<Form> act )
+		{
+			Timer timer = new Timer { Interval = 50 };
+			timer.Tick += ( sender, e ) =>
+			{
+				foreach ( Form form in Application.OpenForms )
+				{
+					if ( form.Visible && match( form ) )
+					{
+						timer.Dispose();
+						act( form );
+						return;
+					}
+				}
+			};
+			timer.Start();
+		}
+
+		public class Target
+		{
+			[Category( "Look" ), Description( "Shown size" )]
+			public int Size { get; set; } = 3;
+			public string Fixed { get { return "f"; } }
+		}
+
+		[Fact]
+		public void J19_CustomProperties_ShownBeforeTheirOwnAndEditedThroughDescriptors()
+		{
+			Target target = new Target();
+			Custom_Properties props = new Custom_Properties();
+			CustomProperty speed = new CustomProperty( "Speed", "Motion", "How fast", 1.5f );
+			props.Add( speed );
+			props.Add( new CustomProperty( typeof( Target ).GetProperty( "Size" ), target ) );
+			props.Insert( 0, new CustomProperty( typeof( Target ).GetProperty( "Fixed" ), target ) );
+			props.Insert( 0, new CustomProperty( "Locked", "", "", "x" ) { IsReadOnly = true } );
+
+			PropertyDescriptorCollection pds = props.GetProperties( new Attribute[0] );
+			Assert.Equal( new[] { "Locked", "Fixed", "Speed", "Size" }, pds.Cast<PropertyDescriptor>().Take( 4 ).Select( pd => pd.DisplayName ) );
+			Assert.Contains( "Count", pds.Cast<PropertyDescriptor>().Skip( 4 ).Select( pd => pd.Name ) );
+			Assert.Same( props, props.GetPropertyOwner( pds[0] ) );
+
+			PropertyDescriptor speedPd = pds["Speed"];
+			Assert.Equal( typeof( float ), speedPd.PropertyType );
+			Assert.Equal( "Motion", speedPd.Category );
+			Assert.Equal( "How fast", speedPd.Description );
+			Assert.False( speedPd.IsReadOnly );
+			Assert.True( pds["Locked"].IsReadOnly );
+			Assert.Equal( 1.5f, speedPd.GetValue( props ) );
+			speedPd.SetValue( props, 2.5f );
+			Assert.Equal( 2.5f, speed.Value );
+
+			PropertyDescriptor sizePd = pds["Size"];
+			Assert.Equal( typeof( int ), sizePd.PropertyType );
+			Assert.Equal( "Look", sizePd.Category );
+			Assert.Equal( "Shown size", sizePd.Description );
+			Assert.False( sizePd.IsReadOnly );
+			Assert.Equal( 3, sizePd.GetValue( props ) );
+			sizePd.SetValue( props, 7 );
+			Assert.Equal( 7, target.Size );
+			Assert.True( pds["Fixed"].IsReadOnly );
+			Assert.Null( pds["Fixed"].Category );
+			Assert.Null( pds["Fixed"].Description );
+		}
+
+		[Fact]
+		public void J20_StringLists_ConvertBothWaysAndShowAMultiSelectionsUnion()
+		{
+			StringListConverter converter = new StringListConverter();
+			Assert.True( converter.CanConvertFrom( typeof( string ) ) );
+			Assert.Equal( new[] { "a", "b" }, (List<string>)converter.ConvertFrom( " a, ,b ," ) );
+			Assert.Equal( "a, b", converter.ConvertTo( new List<string> { "a", "b" }, typeof( string ) ) );
+			Assert.Throws<NotSupportedException>( () => converter.ConvertFrom( 5 ) );
+
+			Tagged first = new Tagged { Tags = { "a", "b" } }, second = new Tagged { Tags = { "b", "c" } };
+			Assert.Equal( "a, b, c", converter.ConvertTo( new GridContext( new object[] { first, second }, "Tags" ), null, first.Tags, typeof( string ) ) );
+
+			StandardValuesTypeConverter standard = new StandardValuesTypeConverter();
+			Assert.Equal( "x", standard.ConvertFrom( "x" ) );
+			Assert.Equal( "x", standard.ConvertTo( "x", typeof( string ) ) );
+			Assert.True( standard.GetStandardValuesSupported( null ) );
+			Assert.False( standard.GetStandardValuesExclusive( null ) );
+		}
+
+		public class Tuned
+		{
+			[ScalarExtents( 0, 10, 10 )]
+			public float Gain { get; set; }
+			[ScalarExtents( -5, 5, 10 )]
+			public int Steps { get; set; }
+		}
+
+		class LevelFileEditor : FileBrowseGridObjectEditor
+		{
+			public LevelFileEditor( string folder ) : base( folder ) {}
+		}
+
+		[Fact]
+		public void J21_GridEditors_TrackBarsTagsFilesAndEmpty()
+		{
+			int[] seen = null;
+			GridContext gain = new GridContext( new Tuned(), "Gain" );
+			gain.OnDropDown = control => { TrackBar bar = (TrackBar)control; seen = new[] { bar.Minimum, bar.Maximum, bar.Value }; bar.Value = 72; };
+			TrackBarFloatEditor floatEditor = new TrackBarFloatEditor();
+			Assert.Equal( UITypeEditorEditStyle.DropDown, floatEditor.GetEditStyle( gain ) );
+			Assert.Equal( 7.2f, floatEditor.EditValue( gain, gain, 3.5f ) );
+			Assert.Equal( new[] { 0, 100, 35 }, seen );
+
+			GridContext steps = new GridContext( new Tuned(), "Steps" );
+			steps.OnDropDown = control => { TrackBar bar = (TrackBar)control; seen = new[] { bar.Minimum, bar.Maximum, bar.Value }; bar.Value = 35; };
+			Assert.Equal( 3, new TrackBarIntEditor().EditValue( steps, steps, 3 ) );
+			Assert.Equal( new[] { -50, 50, 30 }, seen );
+			Assert.Equal( 3.5f, new TrackBarIntEditor().EditValue( steps, steps, 3.5f ) );
+			Assert.Equal( 4, new TrackBarIntEditor().EditValue( steps, null, 4 ) );
+
+			OnDialog( form => form is EditTagsForm, form =>
+			{
+				ListView list = (ListView)form.Controls.Find( "listViewTags", true )[0];
+				Assert.Equal( Util.HashString( "a" ).ToString(), list.Items[0].SubItems[1].Text );
+				( (Button)form.Controls.Find( "buttonAddTag", true )[0] ).PerformClick();
+				list.Items[1].Selected = true;
+				( (Button)form.Controls.Find( "buttonRemoveTag", true )[0] ).PerformClick();
+				( (Button)form.Controls.Find( "buttonOK", true )[0] ).PerformClick();
+			} );
+			TagSet_Editor tagEditor = new TagSet_Editor();
+			Assert.Equal( UITypeEditorEditStyle.Modal, tagEditor.GetEditStyle( null ) );
+			Assert.Equal( new[] { "a", "New Tag" }, (List<string>)tagEditor.EditValue( null, null, new List<string> { "a", "b" } ) );
+			Assert.Null( tagEditor.EditValue( null, null, null ) );
+
+			string folder = Path.Combine( Path.GetTempPath(), "tf-tests-browse" );
+			LevelFileEditor fileEditor = new LevelFileEditor( folder );
+			Assert.Equal( Path.Combine( "fx", "a.xml" ), fileEditor.ConvertFilename( Path.Combine( folder, "fx", "a.xml" ) ) );
+			bool warned = false;
+			OnDialog( form => form.GetType().Name.Contains( "MessageBox" ), form => { warned = true; form.Close(); } );
+			Assert.Equal( "", fileEditor.ConvertFilename( "/elsewhere/a.xml" ) );
+			Assert.True( warned );
+
+			Assert.Equal( UITypeEditorEditStyle.None, new EmptyEditor().GetEditStyle( null ) );
+			Assert.Equal( UITypeEditorEditStyle.Modal, new EmptyModalEditor().GetEditStyle( null ) );
+			Assert.Null( new EmptyModalEditor().EditValue( null, null, "value" ) );
+		}
+
+		[Fact]
+		public void EditTagsForm_RenameRehashesTheTag()
+		{
+			using ( EditTagsForm form = new EditTagsForm( new List<string> { "a" } ) )
+			{
+				form.Show();
+				ListView list = (ListView)form.Controls.Find( "listViewTags", true )[0];
+				list.Items[0].BeginEdit();
+				Application.DoEvents();
+				form.ActiveControl.Text = "b";
+				form.ActiveControl = form.Controls.Find( "buttonOK", true )[0];
+				Application.DoEvents();
+				Assert.Equal( new[] { "b" }, form.Tags );
+				Assert.Equal( "3876335077", list.Items[0].SubItems[1].Text );
+			}
 		}
 	}
 }
