@@ -91,6 +91,14 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
+		public void LoadDocument_OtherFailuresReachTheCaller()
+		{
+			Assert.Throws<FileNotFoundException>( () => ToolDocument.LoadDocument( PathOf( "missing.tdoc" ), true ) );
+			File.WriteAllText( PathOf( "broken.tdoc" ), "<ToolDocument" );
+			Assert.Throws<InvalidOperationException>( () => ToolDocument.LoadDocument<TestDoc>( PathOf( "broken.tdoc" ), true ) );
+		}
+
+		[Fact]
 		public void J3_Dependents_OneInstancePerPathAndChangesReachTheParent()
 		{
 			foreach ( string name in new[] { "root", "child", "grand" } )
