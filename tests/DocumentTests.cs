@@ -41,14 +41,24 @@ namespace ToolFramework.Tests
 			Assert.Contains( "<Extra a=\"1\">kept</Extra>", File.ReadAllText( path ) );
 		}
 
-		[Fact]
-		public void SaveDocument_WritesDependentsAtEveryDepth()
+		/// <summary>
+		/// Loads root.tdoc, its dependent child.tdoc, and the child's dependent grand.tdoc.
+		/// </summary>
+		TestDoc LoadFamily( out TestDoc child, out TestDoc grand )
 		{
 			foreach ( string name in new[] { "root", "child", "grand" } )
 				ToolDocument.SaveDocument( new TestDoc { Name = name }, PathOf( name + ".tdoc" ) );
 			TestDoc root = ToolDocument.LoadDocument<TestDoc>( PathOf( "root.tdoc" ), false );
-			TestDoc child = root.LoadDependent<TestDoc>( PathOf( "child.tdoc" ) );
-			TestDoc grand = child.LoadDependent<TestDoc>( PathOf( "grand.tdoc" ) );
+			child = root.LoadDependent<TestDoc>( PathOf( "child.tdoc" ) );
+			grand = child.LoadDependent<TestDoc>( PathOf( "grand.tdoc" ) );
+			return root;
+		}
+
+		[Fact]
+		public void SaveDocument_WritesDependentsAtEveryDepth()
+		{
+			TestDoc child, grand;
+			TestDoc root = LoadFamily( out child, out grand );
 			grand.Do( new EditObjectCommand( grand, "Name", "changed" ) );
 			Assert.True( root.Dirty );
 
@@ -101,12 +111,9 @@ namespace ToolFramework.Tests
 		[Fact]
 		public void J3_Dependents_OneInstancePerPathAndChangesReachTheParent()
 		{
-			foreach ( string name in new[] { "root", "child", "grand" } )
-				ToolDocument.SaveDocument( new TestDoc { Name = name }, PathOf( name + ".tdoc" ) );
-			TestDoc root = ToolDocument.LoadDocument<TestDoc>( PathOf( "root.tdoc" ), false );
-			TestDoc child = root.LoadDependent<TestDoc>( PathOf( "child.tdoc" ) );
+			TestDoc child, grand;
+			TestDoc root = LoadFamily( out child, out grand );
 			Assert.Same( child, root.LoadDependent<TestDoc>( Path.Combine( Dir, ".", "child.tdoc" ) ) );
-			TestDoc grand = child.LoadDependent<TestDoc>( PathOf( "grand.tdoc" ) );
 			Assert.True( root.IsDependent( grand ) );
 			Assert.False( grand.IsDependent( root ) );
 			Assert.Same( root, grand.RootDoc );

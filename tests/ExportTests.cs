@@ -127,17 +127,26 @@ namespace ToolFramework.Tests
 			Assert.True( done() );
 		}
 
+		/// <summary>
+		/// Shows the dialog with the exporters queued and pumps messages until it ends.
+		/// </summary>
+		static ExportMultipleDocumentsForm ShowUntilEnded( params IExporter[] exporters )
+		{
+			ExportMultipleDocumentsForm form = new ExportMultipleDocumentsForm();
+			foreach ( IExporter exporter in exporters )
+				form.AddExporter( exporter );
+			form.Show();
+			PumpUntil( () => Find<Button>( form, "buttonDone" ).Enabled );
+			return form;
+		}
+
 		[Fact]
 		public void J18_ExportDialog_RunsTheQueueAndEndsOnDone()
 		{
 			List<string> log = new List<string>();
-			using ( ExportMultipleDocumentsForm form = new ExportMultipleDocumentsForm() )
+			using ( ExportMultipleDocumentsForm form = ShowUntilEnded( new ScriptedExporter( log, "a", 2 ), new ScriptedExporter( log, "b", 2 ) ) )
 			{
-				form.AddExporter( new ScriptedExporter( log, "a", 2 ) );
-				form.AddExporter( new ScriptedExporter( log, "b", 2 ) );
-				form.Show();
 				Button done = Find<Button>( form, "buttonDone" );
-				PumpUntil( () => done.Enabled );
 				Assert.Equal( "Done", done.Text );
 				Assert.Equal( Color.Green, done.ForeColor );
 				Assert.Equal( "Done", Find<Label>( form, "labelStatus" ).Text );
@@ -156,13 +165,9 @@ namespace ToolFramework.Tests
 		public void ExportDialog_StopsAtTheFirstFailure()
 		{
 			List<string> log = new List<string>();
-			using ( ExportMultipleDocumentsForm form = new ExportMultipleDocumentsForm() )
+			using ( ExportMultipleDocumentsForm form = ShowUntilEnded( new ScriptedExporter( log, "a", 2 ) { FailAt = 2 }, new ScriptedExporter( log, "b", 1 ) ) )
 			{
-				form.AddExporter( new ScriptedExporter( log, "a", 2 ) { FailAt = 2 } );
-				form.AddExporter( new ScriptedExporter( log, "b", 1 ) );
-				form.Show();
 				Button done = Find<Button>( form, "buttonDone" );
-				PumpUntil( () => done.Enabled );
 				Assert.Equal( "Failed", done.Text );
 				Assert.Equal( Color.Red, done.ForeColor );
 				Assert.Equal( "Failed", Find<Label>( form, "labelStatus" ).Text );
