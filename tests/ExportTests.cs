@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Threading;
@@ -116,17 +115,6 @@ namespace ToolFramework.Tests
 			return (T)form.Controls.Find( name, true )[0];
 		}
 
-		static void PumpUntil( Func<bool> done )
-		{
-			Stopwatch watch = Stopwatch.StartNew();
-			while ( !done() && watch.ElapsedMilliseconds < 20000 )
-			{
-				Application.DoEvents();
-				Thread.Sleep( 10 );
-			}
-			Assert.True( done() );
-		}
-
 		/// <summary>
 		/// Shows the dialog with the exporters queued and pumps messages until it ends.
 		/// </summary>
@@ -136,7 +124,7 @@ namespace ToolFramework.Tests
 			foreach ( IExporter exporter in exporters )
 				form.AddExporter( exporter );
 			form.Show();
-			PumpUntil( () => Find<Button>( form, "buttonDone" ).Enabled );
+			HeldKeys.PumpUntil( () => Find<Button>( form, "buttonDone" ).Enabled );
 			return form;
 		}
 
@@ -187,7 +175,7 @@ namespace ToolFramework.Tests
 			ExportMultipleDocumentsForm form = new ExportMultipleDocumentsForm();
 			form.AddExporter( slow );
 			form.Show();
-			PumpUntil( () => { lock ( log ) return log.Count > 0; } );
+			HeldKeys.PumpUntil( () => { lock ( log ) return log.Count > 0; } );
 			Find<Button>( form, "buttonAbort" ).PerformClick();
 			Assert.True( form.IsDisposed );
 			Assert.Equal( new[] { "start slow", "end slow" }, log );

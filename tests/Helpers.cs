@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
+using System.Windows.Forms;
 using System.Xml.Serialization;
 using Sys.Utils;
 using Xunit;
@@ -91,6 +94,43 @@ namespace ToolFramework.Tests
 			foreach ( string file in Directory.GetFiles( Dir, "*", SearchOption.AllDirectories ) )
 				File.SetAttributes( file, FileAttributes.Normal );
 			Directory.Delete( Dir, true );
+		}
+	}
+
+	/// <summary>
+	/// Holds modifier keys down on the X display with xdotool, in a window of its own that has the
+	/// focus, until disposed; Control.ModifierKeys reads them from there.
+	/// </summary>
+	public sealed class HeldKeys : IDisposable
+	{
+		readonly Form m_form = new Form();
+		readonly string m_keys;
+
+		public HeldKeys( string keys, Keys modifiers )
+		{
+			m_keys = keys;
+			m_form.Show();
+			ToolUtil.ExecuteAndWait( "xdotool", "windowfocus " + m_form.Handle.ToInt64() );
+			ToolUtil.ExecuteAndWait( "xdotool", "keydown " + keys );
+			PumpUntil( () => Control.ModifierKeys == modifiers );
+		}
+
+		public void Dispose()
+		{
+			ToolUtil.ExecuteAndWait( "xdotool", "keyup " + m_keys );
+			PumpUntil( () => Control.ModifierKeys == Keys.None );
+			m_form.Dispose();
+		}
+
+		public static void PumpUntil( Func<bool> done )
+		{
+			Stopwatch watch = Stopwatch.StartNew();
+			while ( !done() && watch.ElapsedMilliseconds < 20000 )
+			{
+				Application.DoEvents();
+				Thread.Sleep( 10 );
+			}
+			Assert.True( done() );
 		}
 	}
 }

@@ -257,6 +257,53 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
+		public void SelectTool_ShiftAddsAndRemovesCtrlDuplicatesAndSelectsAll()
+		{
+			TestDoc doc = new TestDoc();
+			Item a = new Item { Name = "a" }, b = new Item { Name = "b", Position = new PointF( 30, 0 ) }, c = new Item { Name = "c", Position = new PointF( 60, 0 ) };
+			SelectTool tool = new SelectTool( doc, Camera(), a, b, c );
+			tool.Down( 5, 5 );
+			tool.Up( 5, 5 );
+			using ( new HeldKeys( "shift", Keys.Shift ) )
+			{
+				tool.Down( 35, 5 );
+				tool.Up( 35, 5 );
+				Assert.Equal( "a,b", Names( tool.SimpleSelection.Selection ) );
+				Assert.True( tool.Down( 5, 5 ).IsHandled );
+				tool.Move( 25, 5 );
+				tool.Up( 25, 5 );
+				Assert.Equal( "b", Names( tool.SimpleSelection.Selection ) );
+				Assert.Equal( new PointF( 0, 0 ), a.Position );
+
+				tool.Down( -5, -5 );
+				tool.Move( 75, 15 );
+				tool.Up( 75, 15 );
+				Assert.Equal( "b,a,c", Names( tool.SimpleSelection.Selection ) );
+				tool.Move( 65, 5 );
+				tool.OnContextMenu( new Vector2( 65, 5 ) );
+				Assert.Equal( "b,a,c", Names( tool.SimpleSelection.Selection ) );
+			}
+			tool.OnContextMenu( new Vector2( 65, 5 ) );
+			Assert.Equal( "c", Names( tool.SimpleSelection.Selection ) );
+
+			using ( new HeldKeys( "ctrl", Keys.Control ) )
+			{
+				tool.Down( 65, 5 );
+				tool.Move( 80, 5 );
+				RecordingContext cxt = new RecordingContext();
+				tool.Render( cxt );
+				Assert.Equal( "rect 75,0 85,10 Duplicating", cxt.Calls[0] );
+				tool.Up( 80, 5 );
+				Assert.Equal( new Vector2( 15, 0 ), tool.Duplicated );
+				Assert.Equal( new PointF( 60, 0 ), c.Position );
+				Assert.False( doc.CommandStack.CanUndo );
+
+				tool.OnKeyDown( new KeyEventArgs( Keys.A | Keys.Control ) );
+				Assert.Equal( "a,b,c", Names( tool.SimpleSelection.Selection ) );
+			}
+		}
+
+		[Fact]
 		public void SelectTool_ShortDragsAndFixedItemsMoveNothing()
 		{
 			TestDoc doc = new TestDoc();
@@ -359,8 +406,6 @@ namespace ToolFramework.Tests
 			public VertexSnap() : base( null ) {}
 			static readonly Vector2[] s_vertices = { new Vector2( 0, 0 ), new Vector2( 10, 4 ) };
 			protected override Vector2[] GetVertices( SimpleSelection selection, ToolDocument doc, out Vector2 pt ) { pt = s_vertices[0]; return s_vertices; }
-			// What SnapDelta does while Shift is held.
-			public Vector2 ShiftSnap( Vector2 pos, ToolCamera camera ) { return SnapPositionInternal( pos, s_vertices, camera ); }
 		}
 
 		[Fact]
@@ -373,18 +418,23 @@ namespace ToolFramework.Tests
 
 			VertexSnap snap = new VertexSnap();
 			tool.SnapMode = snap;
-			Assert.Equal( new Vector2( 3, 0 ), snap.ShiftSnap( new Vector2( 3, 0.2f ), camera ) );
-			Assert.Equal( new Vector2( 10, 2 ), snap.ShiftSnap( new Vector2( 10.1f, 2 ), camera ) );
-			Vector2 diagonal = snap.ShiftSnap( new Vector2( 2.1f, 1.9f ), camera );
-			Assert.Equal( "2.000,2.000", string.Format( "{0:0.000},{1:0.000}", diagonal.X, diagonal.Y ) );
-			Assert.Equal( new Vector2( 10, 0 ), snap.ShiftSnap( new Vector2( 9.8f, 0.3f ), camera ) );
-
 			RecordingContext cxt = new RecordingContext { Camera = camera };
-			snap.RenderSnap( cxt );
+			using ( new HeldKeys( "shift", Keys.Shift ) )
+			{
+				Func<float, float, Vector2> drag = ( x, y ) => snap.SnapDelta( tool.SimpleSelection, camera, new Vector2( 50, 50 ), new Vector2( x, y ) );
+				Assert.Equal( new Vector2( 3, 0 ), drag( 3, 0.2f ) );
+				Assert.Equal( new Vector2( 10, 2 ), drag( 10.1f, 2 ) );
+				Vector2 diagonal = drag( 2.1f, 1.9f );
+				Assert.Equal( "2.000,2.000", string.Format( "{0:0.000},{1:0.000}", diagonal.X, diagonal.Y ) );
+				Assert.Equal( new Vector2( 10, 0 ), drag( 9.8f, 0.3f ) );
+				snap.RenderSnap( cxt );
+				Assert.Equal( new Vector2( 0, 1 ), snap.SnapPosition( tool.SimpleSelection, camera, new Vector2( 0.1f, 1 ), new[] { new Vector2( 0, 5 ) } ) );
+			}
 			Assert.Contains( "circle 10,0 0.8,0.8 Normal", cxt.Calls );
 			Assert.Contains( "line -10,0 10,0 Normal", cxt.Calls );
 			Assert.Contains( "line 10,-5 10,5 Normal", cxt.Calls );
 			Assert.Contains( "line -10,-10 10,10 Normal", cxt.Calls );
+			Assert.Equal( new Vector2( 0.1f, 1 ), snap.SnapPosition( tool.SimpleSelection, camera, new Vector2( 0.1f, 1 ), new[] { new Vector2( 0, 5 ) } ) );
 
 			Assert.Equal( new Vector2( 3, 2 ), snap.SnapDelta( tool.SimpleSelection, camera, new Vector2( 1, 1 ), new Vector2( 4, 3 ) ) );
 			cxt.Calls.Clear();
