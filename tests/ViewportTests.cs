@@ -311,7 +311,11 @@ namespace ToolFramework.Tests
 			SelectTool tool = new SelectTool( doc, Camera(), a, fixedItem );
 			tool.Down( 5, 5 );
 			tool.Move( 12, 12 );
-			tool.Up( 5, 6 );
+			tool.Up( 12, 12 );
+			Assert.Equal( new PointF( 0, 0 ), a.Position );
+			tool.Down( 5, 5 );
+			tool.Move( 25, 5 );
+			tool.Up( 7, 6 );
 			Assert.Equal( new PointF( 0, 0 ), a.Position );
 			tool.Down( 35, 5 );
 			tool.Move( 55, 5 );
