@@ -403,13 +403,13 @@ namespace ToolFramework.Tests
 		}
 
 		/// <summary>
-		/// Snaps against two fixed vertices; the reference point is the first.
+		/// Snaps the dragged vertex (1, 1) against two fixed neighbours.
 		/// </summary>
 		class VertexSnap : ConstraintSnapMode
 		{
 			public VertexSnap() : base( null ) {}
 			static readonly Vector2[] s_vertices = { new Vector2( 0, 0 ), new Vector2( 10, 4 ) };
-			protected override Vector2[] GetVertices( SimpleSelection selection, ToolDocument doc, out Vector2 pt ) { pt = s_vertices[0]; return s_vertices; }
+			protected override Vector2[] GetVertices( SimpleSelection selection, ToolDocument doc, out Vector2 pt ) { pt = new Vector2( 1, 1 ); return s_vertices; }
 		}
 
 		[Fact]
@@ -426,11 +426,11 @@ namespace ToolFramework.Tests
 			using ( new HeldKeys( "shift", Keys.Shift ) )
 			{
 				Func<float, float, Vector2> drag = ( x, y ) => snap.SnapDelta( tool.SimpleSelection, camera, new Vector2( 50, 50 ), new Vector2( x, y ) );
-				Assert.Equal( new Vector2( 3, 0 ), drag( 3, 0.2f ) );
-				Assert.Equal( new Vector2( 10, 2 ), drag( 10.1f, 2 ) );
+				Assert.Equal( new Vector2( 2, -1 ), drag( 3, 0.2f ) );
+				Assert.Equal( new Vector2( 9, 1 ), drag( 10.1f, 2 ) );
 				Vector2 diagonal = drag( 2.1f, 1.9f );
-				Assert.Equal( "2.000,2.000", string.Format( "{0:0.000},{1:0.000}", diagonal.X, diagonal.Y ) );
-				Assert.Equal( new Vector2( 10, 0 ), drag( 9.8f, 0.3f ) );
+				Assert.Equal( "1.000,1.000", string.Format( "{0:0.000},{1:0.000}", diagonal.X, diagonal.Y ) );
+				Assert.Equal( new Vector2( 9, -1 ), drag( 9.8f, 0.3f ) );
 				snap.RenderSnap( cxt );
 				Assert.Equal( new Vector2( 0, 1 ), snap.SnapPosition( tool.SimpleSelection, camera, new Vector2( 0.1f, 1 ), new[] { new Vector2( 0, 5 ) } ) );
 			}
