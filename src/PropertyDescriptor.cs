@@ -105,12 +105,9 @@ namespace ToolFramework
             // shows up in the others.
             descriptor.SetValue(objArray[i], stringList);
           }
-          return stringList;
         }
-        else
-        {
-          return stringList;
-        }
+
+        return stringList;
       }
 
       return base.ConvertFrom(context, culture, value);
