@@ -124,7 +124,7 @@ namespace ToolFramework.Tests
 			foreach ( IExporter exporter in exporters )
 				form.AddExporter( exporter );
 			form.Show();
-			HeldKeys.PumpUntil( () => Find<Button>( form, "buttonDone" ).Enabled );
+			Ui.PumpUntil( () => Find<Button>( form, "buttonDone" ).Enabled );
 			return form;
 		}
 
@@ -175,7 +175,7 @@ namespace ToolFramework.Tests
 			ExportMultipleDocumentsForm form = new ExportMultipleDocumentsForm();
 			form.AddExporter( slow );
 			form.Show();
-			HeldKeys.PumpUntil( () => { lock ( log ) return log.Count > 0; } );
+			Ui.PumpUntil( () => { lock ( log ) return log.Count > 0; } );
 			Find<Button>( form, "buttonAbort" ).PerformClick();
 			Assert.True( form.IsDisposed );
 			Assert.Equal( new[] { "start slow", "end slow" }, log );

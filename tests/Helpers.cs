@@ -23,7 +23,6 @@ namespace ToolFramework.Tests
 		public int Platforms { get; set; } = 3;
 
 		[XmlIgnore] public int Loads;
-		[XmlIgnore] public int Saves;
 
 		protected virtual int CurrentVersion { get { return 1; } }
 
@@ -39,7 +38,7 @@ namespace ToolFramework.Tests
 
 		public override int ExportPlatforms { get { return Platforms; } }
 		public override string ExportDirectory( Platform platform ) { return Path.Combine( Path.GetDirectoryName( Filepath ), platform.ToString() ); }
-		protected override void OnSaveDocument() { Saves++; }
+		protected override void OnSaveDocument() {}
 		protected override void OnLoadDocument() { Loads++; }
 		public override string SaveDirectory { get { return ""; } }
 		public override string SaveExtension { get { return ".tdoc"; } }
@@ -112,16 +111,22 @@ namespace ToolFramework.Tests
 			m_form.Show();
 			ToolUtil.ExecuteAndWait( "xdotool", "windowfocus " + m_form.Handle.ToInt64() );
 			ToolUtil.ExecuteAndWait( "xdotool", "keydown " + keys );
-			PumpUntil( () => Control.ModifierKeys == modifiers );
+			Ui.PumpUntil( () => Control.ModifierKeys == modifiers );
 		}
 
 		public void Dispose()
 		{
 			ToolUtil.ExecuteAndWait( "xdotool", "keyup " + m_keys );
-			PumpUntil( () => Control.ModifierKeys == Keys.None );
+			Ui.PumpUntil( () => Control.ModifierKeys == Keys.None );
 			m_form.Dispose();
 		}
+	}
 
+	/// <summary>
+	/// Drives forms from a test: pumps their messages, and acts on modal dialogs.
+	/// </summary>
+	public static class Ui
+	{
 		public static void PumpUntil( Func<bool> done )
 		{
 			Stopwatch watch = Stopwatch.StartNew();
@@ -131,6 +136,28 @@ namespace ToolFramework.Tests
 				Thread.Sleep( 10 );
 			}
 			Assert.True( done() );
+		}
+
+		/// <summary>
+		/// Runs act on the first open form that match accepts, once the modal loop that shows it
+		/// is pumping messages.
+		/// </summary>
+		public static void OnDialog( Func<Form, bool> match, Action<Form> act )
+		{
+			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
+			timer.Tick += ( sender, e ) =>
+			{
+				foreach ( Form form in Application.OpenForms )
+				{
+					if ( form.Visible && match( form ) )
+					{
+						timer.Dispose();
+						act( form );
+						return;
+					}
+				}
+			};
+			timer.Start();
 		}
 	}
 }

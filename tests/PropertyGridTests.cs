@@ -56,28 +56,6 @@ namespace ToolFramework.Tests
 			Assert.Same( result, b.Tags );
 		}
 
-		/// <summary>
-		/// Runs act on the first open form that match accepts, once the modal loop that shows it
-		/// is pumping messages.
-		/// </summary>
-		internal static void OnDialog( Func<Form, bool> match, Action<Form> act )
-		{
-			Timer timer = new Timer { Interval = 50 };
-			timer.Tick += ( sender, e ) =>
-			{
-				foreach ( Form form in Application.OpenForms )
-				{
-					if ( form.Visible && match( form ) )
-					{
-						timer.Dispose();
-						act( form );
-						return;
-					}
-				}
-			};
-			timer.Start();
-		}
-
 		public class Target
 		{
 			[Category( "Look" ), Description( "Shown size" )]
@@ -174,7 +152,7 @@ namespace ToolFramework.Tests
 			Assert.Equal( 3.5f, new TrackBarIntEditor().EditValue( steps, steps, 3.5f ) );
 			Assert.Equal( 4, new TrackBarIntEditor().EditValue( steps, null, 4 ) );
 
-			OnDialog( form => form is EditTagsForm, form =>
+			Ui.OnDialog( form => form is EditTagsForm, form =>
 			{
 				ListView list = (ListView)form.Controls.Find( "listViewTags", true )[0];
 				Assert.Equal( Util.HashString( "a" ).ToString(), list.Items[0].SubItems[1].Text );
@@ -192,7 +170,7 @@ namespace ToolFramework.Tests
 			LevelFileEditor fileEditor = new LevelFileEditor( folder );
 			Assert.Equal( Path.Combine( "fx", "a.xml" ), fileEditor.ConvertFilename( Path.Combine( folder, "fx", "a.xml" ) ) );
 			bool warned = false;
-			OnDialog( form => form.GetType().Name.Contains( "MessageBox" ), form => { warned = true; form.Close(); } );
+			Ui.OnDialog( form => form.GetType().Name.Contains( "MessageBox" ), form => { warned = true; form.Close(); } );
 			Assert.Equal( "", fileEditor.ConvertFilename( "/elsewhere/a.xml" ) );
 			Assert.True( warned );
 

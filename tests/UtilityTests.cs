@@ -145,12 +145,12 @@ namespace ToolFramework.Tests
 		[Fact]
 		public void QueryDialogs_OpenWhenThePathIsIncompleteOrCannotBeMade()
 		{
-			PropertyGridTests.OnDialog( form => true, form => form.Close() );
+			Ui.OnDialog( form => true, form => form.Close() );
 			Assert.Null( ToolUtil.QueryExportFile( Dir + "/" ) );
 
 			File.WriteAllText( PathOf( "blocker" ), "" );
 			BlockedDoc doc = new BlockedDoc { Folder = Dir };
-			PropertyGridTests.OnDialog( form => true, form => form.Close() );
+			Ui.OnDialog( form => true, form => form.Close() );
 			Assert.Null( ToolUtil.QueryExportDirectory( doc, Platform.Mobile ) );
 		}
 	}
