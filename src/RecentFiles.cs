@@ -58,7 +58,7 @@ namespace ToolFramework
 			}
 			// If MaxMostRecentFiles is 0 or less, the list is emptied and only the new file is
 			// kept.
-			while( recentFiles.Count >= Properties.Settings.Default.MaxMostRecentFiles )
+			while( recentFiles.Count > 0 && recentFiles.Count >= Properties.Settings.Default.MaxMostRecentFiles )
 			{
 				recentFiles.RemoveAt( 0 );
 			}

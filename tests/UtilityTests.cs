@@ -60,6 +60,26 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
+		public void RecentFiles_ALimitOfZeroKeepsOnlyTheNewFile()
+		{
+			int max = ToolFrameworkSettings.MaxMostRecentFiles;
+			List<string> before = RecentFiles.GetRecentFiles();
+			try
+			{
+				RecentFiles.SetRecentFiles( new List<string> { PathOf( "a.tdoc" ), PathOf( "b.tdoc" ) } );
+				ToolFrameworkSettings.MaxMostRecentFiles = 0;
+				RecentFiles.AddRecentFile( PathOf( "c.tdoc" ) );
+				Assert.Equal( new[] { PathOf( "c.tdoc" ) }, RecentFiles.GetRecentFiles() );
+			}
+			finally
+			{
+				RecentFiles.SetRecentFiles( before );
+				ToolFrameworkSettings.MaxMostRecentFiles = max;
+				ToolFrameworkSettings.Save();
+			}
+		}
+
+		[Fact]
 		public void J23_Log_InitTakesTheFirstFreeFileAndPrintWritesBoth()
 		{
 			string cwd = Environment.CurrentDirectory;
