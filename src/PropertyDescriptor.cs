@@ -105,9 +105,12 @@ namespace ToolFramework
             // shows up in the others.
             descriptor.SetValue(objArray[i], stringList);
           }
+          return stringList;
         }
-
-        return stringList;
+        else
+        {
+          return stringList;
+        }
       }
 
       return base.ConvertFrom(context, culture, value);
