@@ -11,7 +11,14 @@ namespace ToolFramework.Example
 	/// </summary>
 	public class Item
 	{
-		public string Name { get; set; }
+		string m_name;
+
+		public string Name
+		{
+			get { return m_name; }
+			set { m_name = value; }
+		}
+
 		public override string ToString() { return Name; }
 	}
 
@@ -22,7 +29,13 @@ namespace ToolFramework.Example
 	{
 		const int CurrentVersion = 1;
 
-		public List<Item> Items { get; set; } = new List<Item>();
+		List<Item> m_items = new List<Item>();
+
+		public List<Item> Items
+		{
+			get { return m_items; }
+			set { m_items = value; }
+		}
 
 		public override int Version
 		{
