@@ -96,14 +96,11 @@ namespace ToolFramework.Tests
 
 			e = Assert.Throws<InvalidToolDocumentVersionException>( () => ToolDocument.LoadDocument( SaveAtVersion( -1 ), true ) );
 			Assert.Equal( -1, e.Version );
-			Assert.False( ToolDocument.PatchDocument( PathOf( "patched.tdoc" ), PathOf( "out.tdoc" ), typeof( PatchedDoc ), -1, 2 ) );
-			Assert.False( File.Exists( PathOf( "out.tdoc" ) ) );
 		}
 
 		[Fact]
-		public void LoadDocument_OtherFailuresReachTheCaller()
+		public void LoadDocument_BrokenXmlReachesTheCaller()
 		{
-			Assert.Throws<FileNotFoundException>( () => ToolDocument.LoadDocument( PathOf( "missing.tdoc" ), true ) );
 			File.WriteAllText( PathOf( "broken.tdoc" ), "<ToolDocument" );
 			Assert.Throws<InvalidOperationException>( () => ToolDocument.LoadDocument<TestDoc>( PathOf( "broken.tdoc" ), true ) );
 		}

@@ -96,17 +96,23 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
-		public void MultiExporter_CountsFailuresAndSkipsMissingExportDirectories()
+		public void MultiExporter_ExportsEachPlatformOfTheMaskCountsFailuresAndSkipsMissingExportDirectories()
 		{
 			Directory.CreateDirectory( PathOf( "PC" ) );
-			ToolDocument.SaveDocument( new TestDoc(), PathOf( "both.tdoc" ) );
+			ToolDocument.SaveDocument( new TestDoc { Platforms = 1 }, PathOf( "pc.tdoc" ) );
+			ToolDocument.SaveDocument( new TestDoc { Platforms = 3 }, PathOf( "both.tdoc" ) );
 			File.WriteAllText( PathOf( "broken.tdoc" ), "<ToolDocument" );
-			RecordingExporter exporter = new RecordingExporter( Dir );
+			List<string> log = new List<string>();
+			DocumentExporter exporter = new DocumentExporter( Dir, log );
 			List<string> lines = Run( exporter );
-			Assert.Equal( new[] { "both.tdoc:PC" }, exporter.Calls );
+			log.Sort();
+			Assert.Equal( new[] { "end both.tdoc:PC", "end pc.tdoc:PC", "start both.tdoc:PC", "start pc.tdoc:PC" }, log );
+			foreach ( string name in new[] { "both.tdoc:PC", "pc.tdoc:PC" } )
+				Assert.Equal( new[] { name + " line 1", name + " line 2" }, lines.FindAll( line => line.StartsWith( name ) ) );
 			Assert.Contains( string.Format( "Export directory {0} does not exist for both.tdoc -- skipping", PathOf( "Mobile" ) ), lines );
+			Assert.DoesNotContain( lines, line => line.Contains( "does not exist for pc.tdoc" ) );
 			Assert.Contains( lines, line => line.StartsWith( "Failed export of '" + PathOf( "broken.tdoc" ) + "'" ) );
-			Assert.Equal( "Exported 1 of 2 files.", lines[lines.Count - 1] );
+			Assert.Equal( "Exported 2 of 3 files.", lines[lines.Count - 1] );
 			Assert.Equal( IExporter.eResult.Success, exporter.Result );
 		}
 
@@ -182,32 +188,17 @@ namespace ToolFramework.Tests
 			Assert.Equal( IExporter.eResult.Fail, slow.Result );
 		}
 		/// <summary>
-		/// Records each document and platform that MultiExporter hands on.
+		/// Exports each document and platform that MultiExporter hands on with a two-step
+		/// ScriptedExporter named after them.
 		/// </summary>
-		class RecordingExporter : MultiExporter
+		class DocumentExporter : MultiExporter
 		{
-			public List<string> Calls = new List<string>();
-			public RecordingExporter( string directory ) : base( directory, ".tdoc" ) {}
+			readonly List<string> m_log;
+			public DocumentExporter( string directory, List<string> log ) : base( directory, ".tdoc" ) { m_log = log; }
 			protected override IExporter CreateExporter( ToolDocument doc, Platform platform )
 			{
-				Calls.Add( doc.Filename + ":" + platform );
-				return null;
+				return new ScriptedExporter( m_log, doc.Filename + ":" + platform, 2 );
 			}
-		}
-
-		[Fact]
-		public void PlatformMask_SelectsThePlatformsMultiExporterExportsFor()
-		{
-			Directory.CreateDirectory( PathOf( "PC" ) );
-			Directory.CreateDirectory( PathOf( "Mobile" ) );
-			ToolDocument.SaveDocument( new TestDoc { Platforms = 1 }, PathOf( "pc.tdoc" ) );
-			ToolDocument.SaveDocument( new TestDoc { Platforms = 3 }, PathOf( "both.tdoc" ) );
-
-			RecordingExporter exporter = new RecordingExporter( Dir );
-			new ExportExecutor( new IExporter[] { exporter } ).ExecuteExports();
-
-			exporter.Calls.Sort();
-			Assert.Equal( new[] { "both.tdoc:Mobile", "both.tdoc:PC", "pc.tdoc:PC" }, exporter.Calls );
 		}
 	}
 }

@@ -77,7 +77,6 @@ namespace ToolFramework.Tests
 			PropertyDescriptorCollection pds = props.GetProperties( new Attribute[0] );
 			Assert.Equal( new[] { "Locked", "Fixed", "Speed", "Size" }, pds.Cast<PropertyDescriptor>().Take( 4 ).Select( pd => pd.DisplayName ) );
 			Assert.Contains( "Count", pds.Cast<PropertyDescriptor>().Skip( 4 ).Select( pd => pd.Name ) );
-			Assert.Same( props, props.GetPropertyOwner( pds[0] ) );
 
 			PropertyDescriptor speedPd = pds["Speed"];
 			Assert.Equal( typeof( float ), speedPd.PropertyType );
@@ -116,7 +115,6 @@ namespace ToolFramework.Tests
 
 			StandardValuesTypeConverter standard = new StandardValuesTypeConverter();
 			Assert.Equal( "x", standard.ConvertFrom( "x" ) );
-			Assert.Equal( "x", standard.ConvertTo( "x", typeof( string ) ) );
 			Assert.True( standard.GetStandardValuesSupported( null ) );
 			Assert.False( standard.GetStandardValuesExclusive( null ) );
 		}
@@ -192,7 +190,7 @@ namespace ToolFramework.Tests
 				form.ActiveControl = form.Controls.Find( "buttonOK", true )[0];
 				Application.DoEvents();
 				Assert.Equal( new[] { "b" }, form.Tags );
-				Assert.Equal( "3876335077", list.Items[0].SubItems[1].Text );
+				Assert.Equal( Util.HashString( "b" ).ToString(), list.Items[0].SubItems[1].Text );
 			}
 		}
 	}

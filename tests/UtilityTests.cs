@@ -124,7 +124,7 @@ namespace ToolFramework.Tests
 			Directory.CreateDirectory( PathOf( "sub" ) );
 			File.WriteAllText( PathOf( "new.txt" ), "" );
 			File.WriteAllText( PathOf( "sub/newer.txt" ), "" );
-			DateTime latest = new DateTime( 2030, 1, 2 );
+			DateTime latest = DateTime.Today.AddDays( 1 );
 			File.SetLastWriteTime( PathOf( "new.txt" ), latest );
 			File.SetLastWriteTime( PathOf( "sub/newer.txt" ), latest.AddDays( 1 ) );
 			Assert.Equal( latest, ToolUtil.GetLatestDateTime( Dir ) );

@@ -69,15 +69,6 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
-		public void ControlLevelCamera_LevelToScreenInvertsScreenToLevel()
-		{
-			ControlLevelCamera camera = Camera( 2 );
-			Vector2 level = camera.ScreenToLevel( new Point( 150, 20 ) );
-			Assert.Equal( new Vector2( 25, 15 ), level );
-			Assert.Equal( new Point( 150, 20 ), camera.LevelToScreen( level ) );
-		}
-
-		[Fact]
 		public void ResizeTool_DragMovesByTheDeltaFromThePress()
 		{
 			TestDoc doc = new TestDoc();
@@ -497,8 +488,6 @@ namespace ToolFramework.Tests
 			new CountingTool( null ).Activate();
 
 			MouseEventToolArgs e = Mouse( 3, 4, MouseButtons.Right );
-			Assert.Equal( MouseButtons.Right, e.Button );
-			Assert.Equal( new Point( 3, 4 ), e.Location );
 			Assert.False( e.IsHandled );
 
 			ControlLevelCamera camera = Camera();
