@@ -36,20 +36,19 @@ namespace ToolFramework.Tests
 			Assert.Equal( PathOf( "wc" ), changelist.GetWorkingCopyRoot( new SharpSvn.SvnClient() ) );
 		}
 
-		[Fact]
-		public void J22_RecentFiles_NewestLastWithoutDuplicatesUpToTheLimit()
+		/// <summary>
+		/// Runs the body with the recent files and their limit set as given, then puts the
+		/// user's own back.
+		/// </summary>
+		static void WithRecentFiles( List<string> files, int limit, Action body )
 		{
 			int max = ToolFrameworkSettings.MaxMostRecentFiles;
 			List<string> before = RecentFiles.GetRecentFiles();
 			try
 			{
-				ToolFrameworkSettings.MaxMostRecentFiles = 3;
-				RecentFiles.SetRecentFiles( new List<string>() );
-				foreach ( string name in new[] { "A.tdoc", "b.tdoc", "a.tdoc", "c.tdoc" } )
-					RecentFiles.AddRecentFile( PathOf( name ) );
-				Assert.Equal( new[] { PathOf( "b.tdoc" ), PathOf( "a.tdoc" ), PathOf( "c.tdoc" ) }, RecentFiles.GetRecentFiles() );
-				RecentFiles.AddRecentFile( Path.Combine( Dir, "sub", "..", "D.tdoc" ) );
-				Assert.Equal( new[] { PathOf( "a.tdoc" ), PathOf( "c.tdoc" ), PathOf( "d.tdoc" ) }, RecentFiles.GetRecentFiles() );
+				RecentFiles.SetRecentFiles( files );
+				ToolFrameworkSettings.MaxMostRecentFiles = limit;
+				body();
 			}
 			finally
 			{
@@ -60,23 +59,26 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
+		public void J22_RecentFiles_NewestLastWithoutDuplicatesUpToTheLimit()
+		{
+			WithRecentFiles( new List<string>(), 3, () =>
+			{
+				foreach ( string name in new[] { "A.tdoc", "b.tdoc", "a.tdoc", "c.tdoc" } )
+					RecentFiles.AddRecentFile( PathOf( name ) );
+				Assert.Equal( new[] { PathOf( "b.tdoc" ), PathOf( "a.tdoc" ), PathOf( "c.tdoc" ) }, RecentFiles.GetRecentFiles() );
+				RecentFiles.AddRecentFile( Path.Combine( Dir, "sub", "..", "D.tdoc" ) );
+				Assert.Equal( new[] { PathOf( "a.tdoc" ), PathOf( "c.tdoc" ), PathOf( "d.tdoc" ) }, RecentFiles.GetRecentFiles() );
+			} );
+		}
+
+		[Fact]
 		public void RecentFiles_ALimitOfZeroKeepsOnlyTheNewFile()
 		{
-			int max = ToolFrameworkSettings.MaxMostRecentFiles;
-			List<string> before = RecentFiles.GetRecentFiles();
-			try
+			WithRecentFiles( new List<string> { PathOf( "a.tdoc" ), PathOf( "b.tdoc" ) }, 0, () =>
 			{
-				RecentFiles.SetRecentFiles( new List<string> { PathOf( "a.tdoc" ), PathOf( "b.tdoc" ) } );
-				ToolFrameworkSettings.MaxMostRecentFiles = 0;
 				RecentFiles.AddRecentFile( PathOf( "c.tdoc" ) );
 				Assert.Equal( new[] { PathOf( "c.tdoc" ) }, RecentFiles.GetRecentFiles() );
-			}
-			finally
-			{
-				RecentFiles.SetRecentFiles( before );
-				ToolFrameworkSettings.MaxMostRecentFiles = max;
-				ToolFrameworkSettings.Save();
-			}
+			} );
 		}
 
 		[Fact]
