@@ -187,6 +187,7 @@ namespace ToolFramework.Tests
 			Assert.Equal( new[] { "start slow", "end slow" }, log );
 			Assert.Equal( IExporter.eResult.Fail, slow.Result );
 		}
+
 		/// <summary>
 		/// Exports each document and platform that MultiExporter hands on with a two-step
 		/// ScriptedExporter named after them.

@@ -8,8 +8,6 @@ using System.Xml.Serialization;
 using Sys.Utils;
 using Xunit;
 
-[assembly: CollectionBehavior( DisableTestParallelization = true )]
-
 namespace ToolFramework.Tests
 {
 	/// <summary>

@@ -136,15 +136,16 @@ namespace ToolFramework.Tests
 		public void J21_GridEditors_TrackBarsTagsFilesAndEmpty()
 		{
 			int[] seen = null;
+			Func<int, Action<Control>> slideTo = value => control => { TrackBar bar = (TrackBar)control; seen = new[] { bar.Minimum, bar.Maximum, bar.Value }; bar.Value = value; };
 			GridContext gain = new GridContext( new Tuned(), "Gain" );
-			gain.OnDropDown = control => { TrackBar bar = (TrackBar)control; seen = new[] { bar.Minimum, bar.Maximum, bar.Value }; bar.Value = 72; };
+			gain.OnDropDown = slideTo( 72 );
 			TrackBarFloatEditor floatEditor = new TrackBarFloatEditor();
 			Assert.Equal( UITypeEditorEditStyle.DropDown, floatEditor.GetEditStyle( gain ) );
 			Assert.Equal( 7.2f, floatEditor.EditValue( gain, gain, 3.5f ) );
 			Assert.Equal( new[] { 0, 100, 35 }, seen );
 
 			GridContext steps = new GridContext( new Tuned(), "Steps" );
-			steps.OnDropDown = control => { TrackBar bar = (TrackBar)control; seen = new[] { bar.Minimum, bar.Maximum, bar.Value }; bar.Value = 35; };
+			steps.OnDropDown = slideTo( 35 );
 			Assert.Equal( 3, new TrackBarIntEditor().EditValue( steps, steps, 3 ) );
 			Assert.Equal( new[] { -50, 50, 30 }, seen );
 			Assert.Equal( 3.5f, new TrackBarIntEditor().EditValue( steps, steps, 3.5f ) );

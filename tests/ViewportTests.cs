@@ -26,9 +26,9 @@ namespace ToolFramework.Tests
 
 	public class ViewportTests
 	{
-		static MouseEventToolArgs Mouse( int x, int y, MouseButtons button = MouseButtons.Left )
+		static MouseEventToolArgs Mouse( int x, int y )
 		{
-			return new MouseEventToolArgs( new MouseEventArgs( button, 1, x, y, 0 ) );
+			return new MouseEventToolArgs( new MouseEventArgs( MouseButtons.Left, 1, x, y, 0 ) );
 		}
 
 		static ControlLevelCamera Camera( float zoom = 1 )
@@ -487,8 +487,7 @@ namespace ToolFramework.Tests
 			Assert.Equal( 1, tool.Changes );
 			new CountingTool( null ).Activate();
 
-			MouseEventToolArgs e = Mouse( 3, 4, MouseButtons.Right );
-			Assert.False( e.IsHandled );
+			Assert.False( Mouse( 3, 4 ).IsHandled );
 
 			ControlLevelCamera camera = Camera();
 			RecordingContext parent = new RecordingContext { Offset = new Vector2( 1, 1 ), RenderMode = ToolRenderContext.eRenderMode.Selected, Camera = camera };
