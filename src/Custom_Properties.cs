@@ -51,10 +51,8 @@ namespace ToolFramework
     /// <summary>
     /// Find CustomProerty
     /// </summary>
-    public int IndexOf(Int16 value)
+    public int IndexOf(CustomProperty value)
     {
-      // The Int16 is boxed before the search, so it only matches an equal boxed Int16 in the list,
-      // never a CustomProperty.
       return List.IndexOf(value);
     }
 

@@ -143,8 +143,8 @@ namespace ToolFramework
           }
           else if( c2.m_type == eConstraint.Point )
           {
-            // first point is same as the end point.  Make it a point constraint
-            if( c2.m_p0 == c2.m_p1 )
+            // The point lies on the line.  Make it a point constraint
+            if( c2.m_p0.Y == ( m1 * c2.m_p0.X ) + b1 )
             {
               return MakePoint( c2.m_p0 );
             }

@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Drawing;
+using System.Globalization;
 
 namespace ToolFramework
 {
@@ -78,27 +79,27 @@ namespace ToolFramework
 
 		/// <summary>
 		/// Colour channels are scaled from 0..255 to 0..1, so Color.FromArgb(255, 128, 0, 0) gives
-		/// alpha 1 and red about 0.502. Numbers are formatted with the current culture, so a
-		/// decimal comma would split each argument in the generated script call.
+		/// alpha 1 and red about 0.502. Numbers are formatted with the invariant culture, so the
+		/// script call always gets a decimal point.
 		/// </summary>
 		public static void DrawRectangle(float x0, float y0, float x1, float y1, Color clr)
 		{
-			string command = string.Format("drawRectangle( {0}, {1}, {2}, {3}, {4}, {5}, {6}, {7} )", x0, y0, x1, y1, (float)clr.R / 255.0f, (float)clr.G / 255.0f, (float)clr.B / 255.0f, (float)clr.A / 255.0f);
+			string command = string.Format(CultureInfo.InvariantCulture, "drawRectangle( {0}, {1}, {2}, {3}, {4}, {5}, {6}, {7} )", x0, y0, x1, y1, (float)clr.R / 255.0f, (float)clr.G / 255.0f, (float)clr.B / 255.0f, (float)clr.A / 255.0f);
 			ExecuteString(command);
 		}
 		public static void FillRectangle(float x0, float y0, float x1, float y1, Color clr)
 		{
-			string command = string.Format("fillRectangle( {0}, {1}, {2}, {3}, {4}, {5}, {6}, {7} )", x0, y0, x1, y1, (float)clr.R / 255.0f, (float)clr.G / 255.0f, (float)clr.B / 255.0f, (float)clr.A / 255.0f);
+			string command = string.Format(CultureInfo.InvariantCulture, "fillRectangle( {0}, {1}, {2}, {3}, {4}, {5}, {6}, {7} )", x0, y0, x1, y1, (float)clr.R / 255.0f, (float)clr.G / 255.0f, (float)clr.B / 255.0f, (float)clr.A / 255.0f);
 			ExecuteString(command);
 		}
 		public static void DrawLine(float x0, float y0, float x1, float y1, Color clr)
 		{
-			string command = string.Format("drawLine( {0}, {1}, {2}, {3}, {4}, {5}, {6}, {7} )", x0, y0, x1, y1, (float)clr.R / 255.0f, (float)clr.G / 255.0f, (float)clr.B / 255.0f, (float)clr.A / 255.0f);
+			string command = string.Format(CultureInfo.InvariantCulture, "drawLine( {0}, {1}, {2}, {3}, {4}, {5}, {6}, {7} )", x0, y0, x1, y1, (float)clr.R / 255.0f, (float)clr.G / 255.0f, (float)clr.B / 255.0f, (float)clr.A / 255.0f);
 			ExecuteString(command);
 		}
 		public static void DrawCircle(float cx, float cy, float radius, Color clr)
 		{
-			string command = string.Format("drawCircle( {0}, {1}, {2}, {3}, {4}, {5}, {6} )", cx, cy, radius, (float)clr.R / 255.0f, (float)clr.G / 255.0f, (float)clr.B / 255.0f, (float)clr.A / 255.0f);
+			string command = string.Format(CultureInfo.InvariantCulture, "drawCircle( {0}, {1}, {2}, {3}, {4}, {5}, {6} )", cx, cy, radius, (float)clr.R / 255.0f, (float)clr.G / 255.0f, (float)clr.B / 255.0f, (float)clr.A / 255.0f);
 			ExecuteString(command);
 		}
 

@@ -42,16 +42,17 @@ namespace ToolFramework
 
         public static bool CanMakeRelativePath(string directory, string fullPath)
         {
-            string full_directory = Path.GetFullPath(directory);
+            string full_directory = Path.GetFullPath(directory).TrimEnd('\\', '/');
 
-            // The added backslash lets a path equal to the directory match even when the directory
-            // was given with a trailing separator.
+            // The added backslash lets a path equal to the directory pass the separator check
+            // below.
             if (!fullPath.EndsWith("\\"))
                 fullPath = fullPath + '\\';
 
-            // The match may fall anywhere in fullPath, not only at its start.
+            // The match may fall anywhere in fullPath, not only at its start, but must end at a
+            // separator, so a sibling folder whose name starts with the directory's name fails.
             int dir_offset = fullPath.IndexOf(full_directory, StringComparison.OrdinalIgnoreCase);
-            if (dir_offset == -1)
+            if (dir_offset == -1 || (fullPath[dir_offset + full_directory.Length] != '\\' && fullPath[dir_offset + full_directory.Length] != '/'))
                 return false;
             return true;
         }
@@ -63,13 +64,16 @@ namespace ToolFramework
 		/// </summary>
 		public static string MakeRelativePath( string directory, string fullPath )
 		{
-			string full_directory = Path.GetFullPath(directory);
+			string full_directory = Path.GetFullPath(directory).TrimEnd('\\', '/');
             fullPath = Path.GetFullPath(fullPath);
 
 			int dir_offset = fullPath.IndexOf( full_directory, StringComparison.OrdinalIgnoreCase );
 			if( dir_offset == -1 )
 				return fullPath;
 			string relativePath = fullPath.Substring(dir_offset + full_directory.Length);
+			// A sibling folder whose name only starts with the directory's name is not beneath it.
+			if( relativePath.Length > 0 && relativePath[0] != '\\' && relativePath[0] != '/' )
+				return fullPath;
 			relativePath = relativePath.TrimStart(new char[] { '\\', '/' });
 			return relativePath;
 		}
@@ -146,10 +150,10 @@ namespace ToolFramework
                     Console.WriteLine("Failed to auto-create directory '{0}' : {1}", exportDirectory, e.ToString()); 
                 }
 
-                while (!Directory.Exists(exportDirectory))
+                while (!Directory.Exists(exportDirectory) && exportDirectory.LastIndexOf('\\') != -1)
                 {
                     // Drops one backslash-separated segment per pass until an existing folder
-                    // remains.
+                    // remains, or no backslash is left.
                     exportDirectory = exportDirectory.Substring(0, exportDirectory.LastIndexOf('\\'));
                 }
                 var fbd = new FolderBrowserDialog();
@@ -206,7 +210,9 @@ namespace ToolFramework
             process.BeginErrorReadLine();
             process.BeginOutputReadLine();
             process.WaitForExit();
-            return process.ExitCode;
+            int exitCode = process.ExitCode;
+            process.Dispose();
+            return exitCode;
         }
 
 		// probably not what you want, could be same issue as Path.GetFullPath which does not capitalize across local drives

@@ -29,17 +29,20 @@ namespace ToolFramework
 					TrackBar trackSlider = new TrackBar();
 
 					ScalarExtentsAttribute atr = (ScalarExtentsAttribute)context.PropertyDescriptor.Attributes[typeof(ScalarExtentsAttribute)];
+					// Without extents the slider keeps its own range and a scale of 1.
+					float scale = (atr != null) ? atr.Scale : 1.0f;
 					if (atr != null)
 					{
 						trackSlider.Minimum = (int)(atr.Min * atr.Scale);
 						trackSlider.Maximum = (int)(atr.Max * atr.Scale);
 					}
-					trackSlider.Value = (int)(floatValue * atr.Scale);
+					trackSlider.Value = (int)(floatValue * scale);
 
 					m_service.DropDownControl(trackSlider);
 					// Floating-point division keeps the fraction, e.g. position 35 with Scale 10
 					// gives 3.5.
-					value = (float)trackSlider.Value / atr.Scale;
+					value = (float)trackSlider.Value / scale;
+					trackSlider.Dispose();
 				}
 			}
 			return value;

@@ -39,17 +39,20 @@ namespace ToolFramework
 						// Slider positions are the property value times Scale, within Min and Max
 						// times Scale; e.g. Scale 10 and value 3 gives position 30.
 						ScalarExtentsAttribute atr = (ScalarExtentsAttribute)context.PropertyDescriptor.Attributes[typeof(ScalarExtentsAttribute)];
+						// Without extents the slider keeps its own range and a scale of 1.
+						float scale = (atr != null) ? atr.Scale : 1.0f;
 						if (atr != null)
 						{
 							trackSlider.Minimum = (int)(atr.Min * atr.Scale);
 							trackSlider.Maximum = (int)(atr.Max * atr.Scale);
 						}
-						trackSlider.Value = (int)(intValue * atr.Scale);
+						trackSlider.Value = (int)(intValue * scale);
 
 						m_service.DropDownControl(trackSlider);
 						// The result is divided back by Scale and truncated to int, so e.g.
 						// position 35 with Scale 10 gives 3.
-						value = (int)(trackSlider.Value / atr.Scale);
+						value = (int)(trackSlider.Value / scale);
+						m_toolTip.Dispose();
 					}
 				}
 			}

@@ -270,13 +270,17 @@ namespace ToolFramework.Tests
 			cmds.AddEdit( other, "Value", 4L );
 			cmds.AddEdit( other, "Tag", "exact type only" );
 			cmds.AddEdit( other, "Missing", 1 );
-			Assert.Equal( 2, cmds.EditCount );
+			Thing unnamed = new Thing { Name = null };
+			cmds.AddEdit( unnamed, "Name", "n" );
+			Assert.Equal( 3, cmds.EditCount );
 			cmds.Do();
 			Assert.Equal( 3, thing.Value );
 			Assert.Equal( 4, other.Value );
+			Assert.Equal( "n", unnamed.Name );
 			cmds.Undo();
 			Assert.Equal( 0, thing.Value );
 			Assert.Equal( 0, other.Value );
+			Assert.Null( unnamed.Name );
 		}
 
 		class LoggedEdit : EditObjectCommand

@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using System.Drawing;
+using System.Globalization;
+using System.Threading;
 using System.Windows.Forms;
 using Microsoft.DirectX;
 using Xunit;
@@ -13,10 +15,19 @@ namespace ToolFramework.Tests
 		public void J26_EngineHost_DrawHelpersSendScriptCallsWithUnitColours()
 		{
 			string log = StubLog();
-			MOAIHost.DrawRectangle( 1, 2, 3, 4, Color.FromArgb( 255, 255, 0, 0 ) );
-			MOAIHost.FillRectangle( 1, 2, 3, 4, Color.FromArgb( 0, 0, 51, 0 ) );
-			MOAIHost.DrawLine( 0, 0, 5, 5, Color.FromArgb( 255, 0, 0, 255 ) );
-			MOAIHost.DrawCircle( 1, 1, 2, Color.FromArgb( 255, 255, 255, 255 ) );
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo( "de-DE" );
+			try
+			{
+				MOAIHost.DrawRectangle( 1, 2, 3, 4, Color.FromArgb( 255, 255, 0, 0 ) );
+				MOAIHost.FillRectangle( 1, 2, 3, 4.5f, Color.FromArgb( 0, 0, 51, 0 ) );
+				MOAIHost.DrawLine( 0, 0, 5, 5, Color.FromArgb( 255, 0, 0, 255 ) );
+				MOAIHost.DrawCircle( 1, 1, 2, Color.FromArgb( 255, 255, 255, 255 ) );
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
 			MOAIHost.OnMouseDown( 3, 4, MouseButtons.Left );
 			MOAIHost.OnMouseDown( 3, 4, MouseButtons.Middle );
 			MOAIHost.OnMouseUp( 3, 4, MouseButtons.Right );
@@ -35,7 +46,7 @@ namespace ToolFramework.Tests
 			Assert.Equal( new[]
 			{
 				"ExecuteString(drawRectangle( 1, 2, 3, 4, 1, 0, 0, 1 ))",
-				"ExecuteString(fillRectangle( 1, 2, 3, 4, 0, 0.2, 0, 0 ))",
+				"ExecuteString(fillRectangle( 1, 2, 3, 4.5, 0, 0.2, 0, 0 ))",
 				"ExecuteString(drawLine( 0, 0, 5, 5, 0, 0, 1, 1 ))",
 				"ExecuteString(drawCircle( 1, 1, 2, 1, 1, 1, 1 ))",
 				"OnMouseDown(3, 4, 1)",

@@ -73,6 +73,7 @@ namespace ToolFramework.Tests
 			props.Add( new CustomProperty( typeof( Target ).GetProperty( "Size" ), target ) );
 			props.Insert( 0, new CustomProperty( typeof( Target ).GetProperty( "Fixed" ), target ) );
 			props.Insert( 0, new CustomProperty( "Locked", "", "", "x" ) { IsReadOnly = true } );
+			Assert.Equal( 2, props.IndexOf( speed ) );
 
 			PropertyDescriptorCollection pds = props.GetProperties( new Attribute[0] );
 			Assert.Equal( new[] { "Locked", "Fixed", "Speed", "Size" }, pds.Cast<PropertyDescriptor>().Take( 4 ).Select( pd => pd.DisplayName ) );
@@ -125,6 +126,8 @@ namespace ToolFramework.Tests
 			public float Gain { get; set; }
 			[ScalarExtents( -5, 5, 10 )]
 			public int Steps { get; set; }
+			public float Loose { get; set; }
+			public int Count { get; set; }
 		}
 
 		class LevelFileEditor : FileBrowseGridObjectEditor
@@ -150,6 +153,13 @@ namespace ToolFramework.Tests
 			Assert.Equal( new[] { -50, 50, 30 }, seen );
 			Assert.Equal( 3.5f, new TrackBarIntEditor().EditValue( steps, steps, 3.5f ) );
 			Assert.Equal( 4, new TrackBarIntEditor().EditValue( steps, null, 4 ) );
+
+			GridContext loose = new GridContext( new Tuned(), "Loose" ), count = new GridContext( new Tuned(), "Count" );
+			loose.OnDropDown = count.OnDropDown = slideTo( 8 );
+			Assert.Equal( 8f, floatEditor.EditValue( loose, loose, 5f ) );
+			Assert.Equal( new[] { 0, 10, 5 }, seen );
+			Assert.Equal( 8, new TrackBarIntEditor().EditValue( count, count, 5 ) );
+			Assert.Equal( new[] { 0, 10, 5 }, seen );
 
 			Ui.OnDialog( form => form is EditTagsForm, form =>
 			{

@@ -162,6 +162,8 @@ namespace ToolFramework.Tests
 		{
 			Assert.False( ToolUtil.CanMakeRelativePath( Dir, "/elsewhere/a.xml" ) );
 			Assert.Equal( "/elsewhere/a.xml", ToolUtil.MakeRelativePath( Dir, "/elsewhere/a.xml" ) );
+			Assert.False( ToolUtil.CanMakeRelativePath( Dir, Dir + "data/a.xml" ) );
+			Assert.Equal( Dir + "data/a.xml", ToolUtil.MakeRelativePath( Dir, Dir + "data/a.xml" ) );
 		}
 
 		[Fact]
@@ -172,6 +174,10 @@ namespace ToolFramework.Tests
 
 			File.WriteAllText( PathOf( "blocker" ), "" );
 			BlockedDoc doc = new BlockedDoc { Folder = Dir };
+			Ui.OnDialog( form => true, form => form.Close() );
+			Assert.Null( ToolUtil.QueryExportDirectory( doc, Platform.Mobile ) );
+
+			doc.Folder = PathOf( "blocker" );
 			Ui.OnDialog( form => true, form => form.Close() );
 			Assert.Null( ToolUtil.QueryExportDirectory( doc, Platform.Mobile ) );
 		}

@@ -453,6 +453,8 @@ namespace ToolFramework.Tests
 			Assert.Equal( LinearConstraints.Constraint.eConstraint.XAxis, LinearConstraints.Constraint.MakeConstraint( x, LinearConstraints.Constraint.MakeXAxis( 2 ) ).ConstraintType );
 			Assert.False( LinearConstraints.Constraint.MakeConstraint( x, LinearConstraints.Constraint.MakeXAxis( 5 ) ).HasSolutions );
 			Assert.False( LinearConstraints.Constraint.MakeConstraint( up, LinearConstraints.Constraint.MakeLine( new Vector2( 0, 0 ), new Vector2( 1, 2 ) ) ).HasSolutions );
+			Assert.Equal( new Vector2( 2, 5 ), LinearConstraints.Constraint.MakeConstraint( LinearConstraints.Constraint.MakePoint( new Vector2( 2, 5 ) ), up ).P0 );
+			Assert.False( LinearConstraints.Constraint.MakeConstraint( up, LinearConstraints.Constraint.MakePoint( new Vector2( 0, 0 ) ) ).HasSolutions );
 
 			ControlLevelCamera camera = Camera( 2 );
 			LinearConstraints.Constraint flat = LinearConstraints.Constraint.MakeLine( new Vector2( 0, 0 ), new Vector2( 2, 0 ) );

@@ -50,7 +50,7 @@ namespace ToolFramework.ToolCommands
 			if ( edit.property.PropertyType != edit.newValue.GetType() )
 				return;
 			edit.oldValue = edit.property.GetValue( editObject, null );
-			if ( edit.oldValue.GetType() != edit.newValue.GetType() )
+			if ( edit.oldValue != null && edit.oldValue.GetType() != edit.newValue.GetType() )
 				return;
 			m_edits.Add( edit );
 		}
