@@ -46,13 +46,16 @@ namespace ToolFramework
             return last_good;
         }
         /// <summary>
-        /// Prefix match that ignores case, so a folder path matches every file beneath it.
+        /// Prefix match that ignores case and ends at a separator, so a folder path matches every
+        /// file beneath it and not a sibling folder whose name starts with its name.
         /// </summary>
         public bool ContainsSubPath(string filepath)
         {
+            filepath = filepath.TrimEnd('\\', '/');
             foreach (var checkin in m_checkins)
             {
-                if (checkin.m_filepath.IndexOf(filepath, StringComparison.CurrentCultureIgnoreCase) == 0)
+                if (checkin.m_filepath.IndexOf(filepath, StringComparison.CurrentCultureIgnoreCase) == 0 &&
+                    (checkin.m_filepath.Length == filepath.Length || checkin.m_filepath[filepath.Length] == '\\' || checkin.m_filepath[filepath.Length] == '/'))
                 {
                     return true;
                 }

@@ -131,6 +131,7 @@ namespace ToolFramework
         {
             // Remove from child doc list
             m_childDocs.Remove(doc);
+            doc.m_parentDoc = null;
         }
 
         // Does this ToolDocument hold an embedded version of doc? Some documents hold internal copies of documents,
@@ -177,6 +178,7 @@ namespace ToolFramework
 
                     System.Xml.Xsl.XslCompiledTransform transform = new System.Xml.Xsl.XslCompiledTransform();
                     transform.Load(xslReader);
+                    xslReader.Close();
 
                     // Output to temp file
                     String tempoutput = Path.GetTempFileName();
@@ -490,7 +492,7 @@ namespace ToolFramework
                 return null;
             }
 
-            return XmlReader.Create(stream);
+            return XmlReader.Create(stream, new XmlReaderSettings { CloseInput = true });
         }
 
         // Internal method of saving a file - saving isn't well suited to generics

@@ -350,7 +350,7 @@ namespace ToolFramework.Tools
                     m_snapMode.RenderSnap(cxt);
 					foreach (SimpleSelection.ISelectable item in m_selection.Selection)
 					{
-						if (item.CanMove)
+						if (item.CanDuplicate)
 						{
 							item.RenderSelectable(cxt);
 						}
