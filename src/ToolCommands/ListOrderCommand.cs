@@ -137,19 +137,18 @@ namespace ToolFramework.ToolCommands
 		{
 			get
 			{
-				int inserts = 0;
 				int removals = 0;
+				int inserts = 0;
 				foreach (OrderInfo info in m_orders)
 				{
-					// newIndex -1 is a removal and oldIndex -1 an insertion; the counter names are
-					// swapped, but the message texts match the actual operation.
+					// newIndex -1 is a removal and oldIndex -1 an insertion.
 					if (info.m_newIndex == -1)
 					{
-						inserts++;
+						removals++;
 					}
 					else if (info.m_oldIndex == -1)
 					{
-						removals++;
+						inserts++;
 					}
 				}
 
@@ -157,13 +156,13 @@ namespace ToolFramework.ToolCommands
 				{
 					return "Reorder Nothing";
 				}
-				else if (inserts == m_orders.Count)
-				{
-					return string.Format("Remove {0} (x{1})", m_orders[0].m_object.ToString(), inserts);
-				}
 				else if (removals == m_orders.Count)
 				{
-					return string.Format("Add {0} (x{1})", m_orders[0].m_object.ToString(), removals);
+					return string.Format("Remove {0} (x{1})", m_orders[0].m_object.ToString(), removals);
+				}
+				else if (inserts == m_orders.Count)
+				{
+					return string.Format("Add {0} (x{1})", m_orders[0].m_object.ToString(), inserts);
 				}
 				
 				return string.Format("Reorder {0} (x{1})", m_orders[0].m_object.ToString(), m_orders.Count);
