@@ -99,7 +99,7 @@ namespace ToolFramework.Tools
 			}
 		}
 
-        public override void OnMouseMove(Vector2 animPos, MouseEventToolArgs e)
+        public override void OnMouseMove(Vector2 levelPos, MouseEventToolArgs e)
         {
             switch (m_state)
             {
@@ -107,19 +107,19 @@ namespace ToolFramework.Tools
                 case eState.Null:
                     // With no button held, only the single closest item under the cursor is
                     // preselected.
-                    Preselect(animPos);
+                    Preselect(levelPos);
                     break;
 
                 case eState.BandBox:
                     // The second corner follows the cursor, converted from the event's screen
-                    // location rather than taken from animPos.
+                    // location rather than taken from levelPos.
                     m_bandBoxPos2 = m_camera.ScreenToLevel(e.Location);
                     Preselect(BandBoxRect);
                     break;
 
                 case eState.Moving:
                 case eState.Duplicating:
-                    m_mouseDelta = m_snapMode.SnapDelta(m_selection, m_camera, m_mouseStartPos, animPos);
+                    m_mouseDelta = m_snapMode.SnapDelta(m_selection, m_camera, m_mouseStartPos, levelPos);
                     break;
 
                 case eState.Selecting:
@@ -142,7 +142,7 @@ namespace ToolFramework.Tools
                                 continue;
                             }
 
-                            m_mouseDelta = m_snapMode.SnapDelta(m_selection, m_camera, m_mouseStartPos, animPos);
+                            m_mouseDelta = m_snapMode.SnapDelta(m_selection, m_camera, m_mouseStartPos, levelPos);
                             m_state = dup ? eState.Duplicating : eState.Moving;
                             break;
                         }
@@ -151,16 +151,16 @@ namespace ToolFramework.Tools
             }
         }
 
-        public override void OnMouseDown(Vector2 animPos, MouseEventToolArgs e)
+        public override void OnMouseDown(Vector2 levelPos, MouseEventToolArgs e)
         {
             if (e.Button == MouseButtons.Left)
             {
                 if (m_state == eState.Null)
                 {
-                    m_mouseStartPos = animPos;
+                    m_mouseStartPos = levelPos;
                     // A zero-size rectangle at the click point turns the candidate search into a
                     // point pick.
-                    var candidates = FindSelectionCandidates(new RectangleF(animPos.X, animPos.Y, 0.0f, 0.0f));
+                    var candidates = FindSelectionCandidates(new RectangleF(levelPos.X, levelPos.Y, 0.0f, 0.0f));
                     if (candidates.Count == 0)
                     {
                         if (m_bandBoxing)
@@ -207,7 +207,7 @@ namespace ToolFramework.Tools
 
         }
 
-        public override void OnMouseUp(Vector2 animPos, MouseEventToolArgs e)
+        public override void OnMouseUp(Vector2 levelPos, MouseEventToolArgs e)
         {
             if (e.Button == MouseButtons.Left)
             {
@@ -230,7 +230,7 @@ namespace ToolFramework.Tools
                         break;
 
                     case eState.Moving:
-                        m_mouseDelta = m_snapMode.SnapDelta(m_selection, m_camera, m_mouseStartPos, animPos);
+                        m_mouseDelta = m_snapMode.SnapDelta(m_selection, m_camera, m_mouseStartPos, levelPos);
                         // Drops shorter than 4 screen pixels in level units are ignored, e.g. at
                         // zoom 2 a delta must exceed 2 level units.
                         float thres = m_camera.ScreenDeltaToLevelDelta(new Point(4, 4)).X;
@@ -243,7 +243,7 @@ namespace ToolFramework.Tools
                         break;
 
                     case eState.Duplicating:
-                        m_mouseDelta = m_snapMode.SnapDelta(m_selection, m_camera, m_mouseStartPos, animPos);
+                        m_mouseDelta = m_snapMode.SnapDelta(m_selection, m_camera, m_mouseStartPos, levelPos);
                         float thres2 = m_camera.ScreenDeltaToLevelDelta(new Point(4, 4)).X;
                         if (m_mouseDelta.Length() > thres2)
                         {
