@@ -261,7 +261,7 @@ namespace ToolFramework
 							m_progressStatus = m_currentExporter.Status;
 							// Overall percentage: with 4 exporters, at 50% on the second (one
 							// still queued after dequeue) it gives (50 + 1*100) / 4 = 37.
-							m_progressValue = (int)(( (float)(m_currentExporter.Progress + ( m_numExporters - m_exporters.Count - 1 ) * 100) / (float)m_numExporters ) );
+							m_progressValue = (int)(( (float)(m_currentExporter.Progress + ( m_numExporters - m_exporters.Count - 1 ) * 100) / m_numExporters ) );
 							m_exportFile = m_currentExporter.Filename;
 						}
 					}
@@ -287,7 +287,7 @@ namespace ToolFramework
 				{
 					// EndExport runs whether the export succeeded, was aborted or threw.
 					m_currentExporter.EndExport();
-					m_progressValue = (int)(( (float)(100 + ( m_numExporters - m_exporters.Count - 1 ) * 100) / (float)m_numExporters ) );
+					m_progressValue = (int)(( (float)(100 + ( m_numExporters - m_exporters.Count - 1 ) * 100) / m_numExporters ) );
 				}
 
 				if ( m_currentExporter.Result == IExporter.eResult.Fail )

@@ -84,22 +84,22 @@ namespace ToolFramework
 		/// </summary>
 		public static void DrawRectangle(float x0, float y0, float x1, float y1, Color clr)
 		{
-			string command = string.Format(CultureInfo.InvariantCulture, "drawRectangle( {0}, {1}, {2}, {3}, {4}, {5}, {6}, {7} )", x0, y0, x1, y1, (float)clr.R / 255.0f, (float)clr.G / 255.0f, (float)clr.B / 255.0f, (float)clr.A / 255.0f);
+			string command = string.Format(CultureInfo.InvariantCulture, "drawRectangle( {0}, {1}, {2}, {3}, {4}, {5}, {6}, {7} )", x0, y0, x1, y1, clr.R / 255.0f, clr.G / 255.0f, clr.B / 255.0f, clr.A / 255.0f);
 			ExecuteString(command);
 		}
 		public static void FillRectangle(float x0, float y0, float x1, float y1, Color clr)
 		{
-			string command = string.Format(CultureInfo.InvariantCulture, "fillRectangle( {0}, {1}, {2}, {3}, {4}, {5}, {6}, {7} )", x0, y0, x1, y1, (float)clr.R / 255.0f, (float)clr.G / 255.0f, (float)clr.B / 255.0f, (float)clr.A / 255.0f);
+			string command = string.Format(CultureInfo.InvariantCulture, "fillRectangle( {0}, {1}, {2}, {3}, {4}, {5}, {6}, {7} )", x0, y0, x1, y1, clr.R / 255.0f, clr.G / 255.0f, clr.B / 255.0f, clr.A / 255.0f);
 			ExecuteString(command);
 		}
 		public static void DrawLine(float x0, float y0, float x1, float y1, Color clr)
 		{
-			string command = string.Format(CultureInfo.InvariantCulture, "drawLine( {0}, {1}, {2}, {3}, {4}, {5}, {6}, {7} )", x0, y0, x1, y1, (float)clr.R / 255.0f, (float)clr.G / 255.0f, (float)clr.B / 255.0f, (float)clr.A / 255.0f);
+			string command = string.Format(CultureInfo.InvariantCulture, "drawLine( {0}, {1}, {2}, {3}, {4}, {5}, {6}, {7} )", x0, y0, x1, y1, clr.R / 255.0f, clr.G / 255.0f, clr.B / 255.0f, clr.A / 255.0f);
 			ExecuteString(command);
 		}
 		public static void DrawCircle(float cx, float cy, float radius, Color clr)
 		{
-			string command = string.Format(CultureInfo.InvariantCulture, "drawCircle( {0}, {1}, {2}, {3}, {4}, {5}, {6} )", cx, cy, radius, (float)clr.R / 255.0f, (float)clr.G / 255.0f, (float)clr.B / 255.0f, (float)clr.A / 255.0f);
+			string command = string.Format(CultureInfo.InvariantCulture, "drawCircle( {0}, {1}, {2}, {3}, {4}, {5}, {6} )", cx, cy, radius, clr.R / 255.0f, clr.G / 255.0f, clr.B / 255.0f, clr.A / 255.0f);
 			ExecuteString(command);
 		}
 

@@ -31,7 +31,7 @@ namespace ToolFramework
     /// </summary>
     public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
     {
-      if (value is string) return (string)value;
+      if (value is string) return value;
       return base.ConvertFrom(context, culture, value);
     }
 
@@ -49,7 +49,7 @@ namespace ToolFramework
     /// </summary>
     public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
     {
-      if (destinationType == typeof(string) && value is string) return (string)value;
+      if (destinationType == typeof(string) && value is string) return value;
       return base.ConvertTo(context, culture, value, destinationType);
     }
 

@@ -79,7 +79,7 @@ namespace ToolFramework
         // Load document of unknown type
         public static ToolDocument LoadDocument(String pathname, bool autoPatch)
         {
-            ToolDocument doc = (ToolDocument)LoadDocumentInternal(pathname, autoPatch, ToolDocumentTypes.DocTypes);
+            ToolDocument doc = LoadDocumentInternal(pathname, autoPatch, ToolDocumentTypes.DocTypes);
 
             if (null != doc)
                 doc.OnLoadDocument();

@@ -27,7 +27,7 @@ namespace ToolFramework
 		{
 			// Packs the bytes from low to high as R, G, B, A, e.g. R 0x11, G 0x22, B 0x33, A 0x44
 			// gives 0x44332211. An alpha of 128 or more makes the int negative.
-			return ((int)c.A << 24) | ((int)c.B << 16) | ((int)c.G << 8) | ((int)c.R);
+			return (c.A << 24) | (c.B << 16) | (c.G << 8) | c.R;
 		}
 
 		public static void ExportColor( BinaryWriter writer, System.Drawing.Color c )

@@ -41,7 +41,7 @@ namespace ToolFramework
 					m_service.DropDownControl(trackSlider);
 					// Floating-point division keeps the fraction, e.g. position 35 with Scale 10
 					// gives 3.5.
-					value = (float)trackSlider.Value / scale;
+					value = trackSlider.Value / scale;
 					trackSlider.Dispose();
 				}
 			}
