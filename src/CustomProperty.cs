@@ -253,8 +253,7 @@ namespace ToolFramework
 
         public override object GetValue(object component)
         {
-            object o = m_propertyInfo.GetValue(m_instance, null);
-            return o;
+            return m_propertyInfo.GetValue(m_instance, null);
         }
     }
 }

@@ -165,8 +165,7 @@ namespace ToolFramework
         }
         else
         {
-          CustomPropertyDescriptor prop = new CustomPropertyDescriptor(ref thisProp, attributes);
-          propCollection.Add(prop);
+          propCollection.Add(new CustomPropertyDescriptor(ref thisProp, attributes));
         }
       }
 

@@ -34,7 +34,7 @@ namespace ToolFramework
                 while (File.Exists(working_copy_path) || Directory.Exists(working_copy_path))
                 {
                     SharpSvn.SvnInfoEventArgs args;
-                    var success = client.GetInfo(working_copy_path, out args);
+                    client.GetInfo(working_copy_path, out args);
                     last_good = working_copy_path;
                     working_copy_path = Path.GetDirectoryName(working_copy_path);
                 }

@@ -56,8 +56,7 @@ namespace ToolFramework
 				return "";
 			}
 
-			string file = ToolUtil.MakeRelativePath(m_initialDirectory, filename);
-			return file;
+			return ToolUtil.MakeRelativePath(m_initialDirectory, filename);
 		}
 
 		/// <summary>

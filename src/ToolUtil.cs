@@ -19,8 +19,7 @@ namespace ToolFramework
 		{
 			// GetFocus reports focus for the calling thread only. FromHandle gives null when that
 			// handle is not a Windows Forms control.
-			IntPtr focusHandle = GetFocus();
-			return Control.FromHandle( focusHandle );
+			return Control.FromHandle( GetFocus() );
 		}
 
 		public static int ToRGBA( Color c )

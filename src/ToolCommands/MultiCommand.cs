@@ -165,16 +165,14 @@ namespace ToolFramework.ToolCommands
         {
           for( int i = m_cmds.Count - 1; i >= 0; i-- )
           {
-            ToolCommand cmd = m_cmds[i];
-            yield return cmd;
+            yield return m_cmds[i];
           }
         }
         else
         {
           for( int i = 0; i < m_cmds.Count; i++ )
           {
-            ToolCommand cmd = m_cmds[i];
-            yield return cmd;
+            yield return m_cmds[i];
           }
         }
       }
