@@ -189,18 +189,18 @@ namespace ToolFramework
     /// </summary>
     public static List<string> ConvertStringList(string stringList)
     {
-      List<String> stringList2 = stringList.Split(',').ToList<string>();
+      List<String> entries = stringList.Split(',').ToList<string>();
 
       // Trim the whitespace around the entries.
-      for (int i = 0; i < stringList2.Count; i++)
+      for (int i = 0; i < entries.Count; i++)
       {
-        stringList2[i] = stringList2[i].Trim();
+        entries[i] = entries[i].Trim();
       }
 
       // Remove empty strings.
-      stringList2.RemoveAll(s => s.Length == 0);
+      entries.RemoveAll(s => s.Length == 0);
 
-      return stringList2;
+      return entries;
     }
   }
 }
