@@ -49,7 +49,7 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
-		public void J6_ListEdits_EachUndoesExactly()
+		public void ListEdits_EachUndoesExactly()
 		{
 			List<string> list = new List<string> { "a", "b", "c" };
 			DoAndUndo( new ListInsertCommand<string>( "x", list, 1 ), list, "a", "x", "b", "c" );
@@ -113,7 +113,7 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
-		public void J4_UndoRedo_ThroughTheDocumentsCommandStack()
+		public void UndoRedo_ThroughTheDocumentsCommandStack()
 		{
 			TestDoc doc = new TestDoc();
 			ToolCommandStack stack = doc.CommandStack;
@@ -244,7 +244,7 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
-		public void J5_PropertyEdits_ByReflection()
+		public void PropertyEdits_ByReflection()
 		{
 			List<string> sets = new List<string>();
 			Thing thing = new Thing();
@@ -308,7 +308,7 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
-		public void J7_DictionaryEdits_EachUndoesExactly()
+		public void DictionaryEdits_EachUndoesExactly()
 		{
 			Dictionary<string, int> dict = new Dictionary<string, int> { { "a", 1 } };
 			ToolCommand[] cmds =
@@ -339,7 +339,7 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
-		public void J8_Grouping_MultiCommandMultiPropertyEditAndSort()
+		public void Grouping_MultiCommandMultiPropertyEditAndSort()
 		{
 			List<string> log = new List<string>();
 			Step a = new Step( log, "a", 1 ), b = new Step( log, "b", 3 );
@@ -398,7 +398,7 @@ namespace ToolFramework.Tests
 		[InlineData( ResizeCommand.Anchor.BottomLeft, 0, 0 )]
 		[InlineData( ResizeCommand.Anchor.Bottom, -3, 0 )]
 		[InlineData( ResizeCommand.Anchor.BottomRight, -6, 0 )]
-		public void J9_ResizeArithmetic_OffsetForEachAnchor( ResizeCommand.Anchor anchor, float x, float y )
+		public void ResizeArithmetic_OffsetForEachAnchor( ResizeCommand.Anchor anchor, float x, float y )
 		{
 			Assert.Equal( new Microsoft.DirectX.Vector2( x, y ), new CanvasResize( 10, 10, 16, 14, anchor ).Offset );
 		}

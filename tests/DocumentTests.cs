@@ -10,7 +10,7 @@ namespace ToolFramework.Tests
 	public class DocumentTests : TempFolderTest
 	{
 		[Fact]
-		public void J1_SaveAndLoad_RoundTripUntypedAndTyped()
+		public void SaveAndLoad_RoundTripUntypedAndTyped()
 		{
 			TestDoc doc = new TestDoc { Name = "level" };
 			doc.Items.Add( "a" );
@@ -76,7 +76,7 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
-		public void J2_PatchOnLoad_RunsTheEmbeddedChainAndKeepsABackup()
+		public void PatchOnLoad_RunsTheEmbeddedChainAndKeepsABackup()
 		{
 			string path = SaveAtVersion( 0 );
 			PatchedDoc doc = (PatchedDoc)ToolDocument.LoadDocument( path, true );
@@ -106,7 +106,7 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
-		public void J3_Dependents_OneInstancePerPathAndChangesReachTheParent()
+		public void Dependents_OneInstancePerPathAndChangesReachTheParent()
 		{
 			TestDoc child, grand;
 			TestDoc root = LoadFamily( out child, out grand );
@@ -134,7 +134,7 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
-		public void J10_DocumentDetails()
+		public void DocumentDetails()
 		{
 			TestDoc doc = new TestDoc();
 			Assert.True( doc.IsValidFilename( "a.tdoc" ) );

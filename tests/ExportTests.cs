@@ -52,7 +52,7 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
-		public void J16_HeadlessExport_StepsEachExporterAndLogsEveryLine()
+		public void HeadlessExport_StepsEachExporterAndLogsEveryLine()
 		{
 			List<string> log = new List<string>();
 			StringWriter console = new StringWriter();
@@ -77,7 +77,7 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
-		public void J17_FolderExport_ResavesEveryDocumentWithTheExactExtension()
+		public void FolderExport_ResavesEveryDocumentWithTheExactExtension()
 		{
 			Directory.CreateDirectory( PathOf( "sub" ) );
 			foreach ( string name in new[] { "a.tdoc", "sub/b.tdoc", "c.tdocx" } )
@@ -135,7 +135,7 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
-		public void J18_ExportDialog_RunsTheQueueAndEndsOnDone()
+		public void ExportDialog_RunsTheQueueAndEndsOnDone()
 		{
 			List<string> log = new List<string>();
 			using ( ExportMultipleDocumentsForm form = ShowUntilEnded( new ScriptedExporter( log, "a", 2 ), new ScriptedExporter( log, "b", 2 ) ) )

@@ -12,7 +12,7 @@ namespace ToolFramework.Tests
 	public class NativeHostTests : TempFolderTest
 	{
 		[Fact]
-		public void J26_EngineHost_DrawHelpersSendScriptCallsWithUnitColours()
+		public void EngineHost_DrawHelpersSendScriptCallsWithUnitColours()
 		{
 			string log = StubLog();
 			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
@@ -65,7 +65,7 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
-		public void J27_PreviewRenderer_SplitsDrawsIntoNativeCalls()
+		public void PreviewRenderer_SplitsDrawsIntoNativeCalls()
 		{
 			string log = StubLog();
 			ControlLevelCamera camera = new ControlLevelCamera( new Control { Size = new Size( 200, 100 ) } ) { Zoom = 2 };

@@ -64,7 +64,7 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
-		public void J19_CustomProperties_ShownBeforeTheirOwnAndEditedThroughDescriptors()
+		public void CustomProperties_ShownBeforeTheirOwnAndEditedThroughDescriptors()
 		{
 			Target target = new Target();
 			Custom_Properties props = new Custom_Properties();
@@ -103,7 +103,7 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
-		public void J20_StringLists_ConvertBothWaysAndShowAMultiSelectionsUnion()
+		public void StringLists_ConvertBothWaysAndShowAMultiSelectionsUnion()
 		{
 			StringListConverter converter = new StringListConverter();
 			Assert.True( converter.CanConvertFrom( typeof( string ) ) );
@@ -136,7 +136,7 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
-		public void J21_GridEditors_TrackBarsTagsFilesAndEmpty()
+		public void GridEditors_TrackBarsTagsFilesAndEmpty()
 		{
 			int[] seen = null;
 			Func<int, Action<Control>> slideTo = value => control => { TrackBar bar = (TrackBar)control; seen = new[] { bar.Minimum, bar.Maximum, bar.Value }; bar.Value = value; };

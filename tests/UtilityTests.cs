@@ -16,7 +16,7 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
-		public void J25_CheckInList_FindsTheWorkingCopyRootThroughSvn()
+		public void CheckInList_FindsTheWorkingCopyRootThroughSvn()
 		{
 			Run( "svnadmin", "create \"" + PathOf( "repo" ) + "\"" );
 			Run( "svn", "checkout -q \"file://" + PathOf( "repo" ) + "\" \"" + PathOf( "wc" ) + "\"" );
@@ -59,7 +59,7 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
-		public void J22_RecentFiles_NewestLastWithoutDuplicatesUpToTheLimit()
+		public void RecentFiles_NewestLastWithoutDuplicatesUpToTheLimit()
 		{
 			WithRecentFiles( new List<string>(), 3, () =>
 			{
@@ -82,7 +82,7 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
-		public void J23_Log_InitTakesTheFirstFreeFileAndPrintWritesBoth()
+		public void Log_InitTakesTheFirstFreeFileAndPrintWritesBoth()
 		{
 			string cwd = Environment.CurrentDirectory;
 			TextWriter stdout = Console.Out;
@@ -116,7 +116,7 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
-		public void J24_Helpers()
+		public void ToolUtil_Helpers()
 		{
 			string file = Path.Combine( Dir, "fx", "a.xml" );
 			Assert.True( ToolUtil.CanMakeRelativePath( Dir, file ) );

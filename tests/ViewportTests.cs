@@ -81,7 +81,7 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
-		public void J11_Cameras_ConvertPointsAndDeltasBothWays()
+		public void Cameras_ConvertPointsAndDeltasBothWays()
 		{
 			ControlLevelCamera camera = Camera( 2 );
 			camera.CentreAt( new Vector2( 10, 5 ) );
@@ -166,7 +166,7 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
-		public void J12_SelectTool_ClickDragNudgeAndDelete()
+		public void SelectTool_ClickDragNudgeAndDelete()
 		{
 			TestDoc doc = new TestDoc();
 			Item a = new Item { Name = "a" }, b = new Item { Name = "b", Position = new PointF( 30, 0 ) };
@@ -322,7 +322,7 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
-		public void J13_ResizeTool_HandlesCursorDragAndRender()
+		public void ResizeTool_HandlesCursorDragAndRender()
 		{
 			TestDoc doc = new TestDoc();
 			ControlLevelCamera camera = Camera();
@@ -404,7 +404,7 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
-		public void J14_Snapping_DefaultAndConstraintGuides()
+		public void Snapping_DefaultAndConstraintGuides()
 		{
 			ControlLevelCamera camera = Camera( 10 );
 			SelectTool tool = new SelectTool( new TestDoc(), camera );
@@ -477,7 +477,7 @@ namespace ToolFramework.Tests
 		}
 
 		[Fact]
-		public void J15_ToolPlumbing_ActivationArgsAndRenderContext()
+		public void ToolPlumbing_ActivationArgsAndRenderContext()
 		{
 			TestDoc doc = new TestDoc();
 			CountingTool tool = new CountingTool( doc );
